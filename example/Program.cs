@@ -1,0 +1,30 @@
+// Example caller: plays the payroll program's part, which calls these components and is not here.
+using System;
+using System.Globalization;
+using AutoUpdateWrapper;
+using Sage.Ssdp.Security.Client;
+
+namespace Example
+{
+    static class Program
+    {
+        static int Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "update-check":
+                    if (args.Length < 5) break;
+                    TAutoUpdateClient MyClient = new TAutoUpdateClient { UpdateServiceUri = args[1], DownloadDir = System.IO.Path.GetTempPath() };
+                    TAppInstall MyInstall = new TAppInstall { ProductId = args[2], VersionId = args[3], Locale = args[4] };
+                    DateTime MyDate = args.Length > 5 ? DateTime.ParseExact(args[5], "yyyy-MM-dd", CultureInfo.InvariantCulture) : DateTime.Today;
+                    ClassAutoUpdateWrapper.CheckForUpdatesExWithFeeds(MyClient, MyInstall, MyDate, out ICheckForUpdateResponse MyResponse);
+                    Console.WriteLine(MyResponse.UpdateAvailable
+                        ? "Update available: " + MyResponse.VersionId + " published " + MyResponse.PublicationDate.ToString("yyyy-MM-dd") + " at " + MyResponse.DownloadUri
+                        : "No update available");
+                    return 0;
+            }
+            Console.Error.WriteLine("usage: example update-check <feed> <product> <version> <locale> [yyyy-MM-dd]");
+            return 2;
+        }
+    }
+}
