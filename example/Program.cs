@@ -22,8 +22,14 @@ namespace Example
                         ? "Update available: " + MyResponse.VersionId + " published " + MyResponse.PublicationDate.ToString("yyyy-MM-dd") + " at " + MyResponse.DownloadUri
                         : "No update available");
                     return 0;
+                case "import-dsn":
+                    if (args.Length < 5) break;
+                    bool MyImported = ImportDSN.SageImportDSN.ImporteFichierDsnDansLaPaie(args[1], args[2], args[3], args[4]);
+                    Console.WriteLine("ImporteFichierDsnDansLaPaie: " + MyImported);
+                    return MyImported ? 0 : 1;
             }
             Console.Error.WriteLine("usage: example update-check <feed> <product> <version> <locale> [yyyy-MM-dd]");
+            Console.Error.WriteLine("       example import-dsn <connection string> <DSN file> <SIREN> <messages file>");
             return 2;
         }
     }
