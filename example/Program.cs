@@ -27,9 +27,29 @@ namespace Example
                     bool MyImported = ImportDSN.SageImportDSN.ImporteFichierDsnDansLaPaie(args[1], args[2], args[3], args[4]);
                     Console.WriteLine("ImporteFichierDsnDansLaPaie: " + MyImported);
                     return MyImported ? 0 : 1;
+                case "see-token":
+                    if (args.Length < 4) break;
+                    SeeConnector.SeeConnectorCall.GetTokenSession(args[1], args[2], args[3], false, out string MyToken);
+                    Console.WriteLine(MyToken);
+                    return 0;
+                case "see":
+                    // Every job but the token and the download: (session token, input XML, out result).
+                    if (args.Length < 4) break;
+                    object[] MyArguments = { args[2], System.IO.File.ReadAllText(args[3]), null };
+                    typeof(SeeConnector.SeeConnectorCall).GetMethod(args[1]).Invoke(null, MyArguments);
+                    Console.WriteLine(MyArguments[2] ?? "(null)");
+                    return 0;
+                case "see-download":
+                    if (args.Length < 3) break;
+                    SeeConnector.SeeConnectorCall.DownloadFile(args[1], args[2], false);
+                    Console.WriteLine(System.IO.File.Exists(args[2]) ? System.IO.File.ReadAllText(args[2]) : "(no file)");
+                    return 0;
             }
             Console.Error.WriteLine("usage: example update-check <feed> <product> <version> <locale> [yyyy-MM-dd]");
             Console.Error.WriteLine("       example import-dsn <connection string> <DSN file> <SIREN> <messages file>");
+            Console.Error.WriteLine("       example see-token <company GUID> <account from CreationCompany> <unique code>");
+            Console.Error.WriteLine("       example see <SeeConnectorCall job> <session token> <input XML file>");
+            Console.Error.WriteLine("       example see-download <file address> <file name>");
             return 2;
         }
     }

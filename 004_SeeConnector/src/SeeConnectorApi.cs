@@ -303,8 +303,10 @@ namespace SeeConnector
             else
             {
                 // Single mode. For Authentification, Response may also be null when GetBody
-                // returned null and no request was sent.
-                object result = GetOneObjectResult(Response);
+                // returned null and no request was sent. A bare GenericResponse (a refused logon)
+                // fits no call's own response type, so a single Resultat is made for its error.
+                object result = Response.GetType() == typeof(GenericResponse) && typeof(GenericResult).IsAssignableFrom(ResultType)
+                    ? Activator.CreateInstance(ResultType) : GetOneObjectResult(Response);
                 if ((Response.GetType() == typeof(GenericResponse))
                      || ((Response as GenericResponse).Status >= 400))
                 {
@@ -698,8 +700,8 @@ namespace SeeConnector
             }
         }
         /// <summary>
-        /// The file URL is appended to the base without its "/rest" segment. "200" is returned
-        /// whatever happens to the download.
+        /// The file URL is appended to the base without its "/rest" segment. The download is
+        /// synchronous, so "200" is returned once the file is written; a failed download throws.
         /// </summary>
         public string DownloadMyFile(string aFileUrl, string aFileName, bool aProd)
         {
@@ -711,14 +713,14 @@ namespace SeeConnector
 
             using (WebClient AClient = new WebClient())
             {
-                AClient.DownloadFileTaskAsync(new Uri((this.GetUrl(aEnv).Replace("/rest", "")) + aFileUrl), aFileName);
+                AClient.DownloadFile(new Uri((this.GetUrl(aEnv).Replace("/rest", "")) + aFileUrl), aFileName);
             }
             return "200";
         }
 
-        // SEE Server
-        private string URLPreProd = "https://internal.hosting-partner.example:9947/rest/";
-        private string URLProd = "https://portal.fabrikam.example/rest/";
+        // SEE Server; SEECONNECTOR_URL_PREPROD and SEECONNECTOR_URL_PROD point them elsewhere.
+        private string URLPreProd = Environment.GetEnvironmentVariable("SEECONNECTOR_URL_PREPROD") ?? "https://internal.hosting-partner.example:9947/rest/";
+        private string URLProd = Environment.GetEnvironmentVariable("SEECONNECTOR_URL_PROD") ?? "https://portal.fabrikam.example/rest/";
 
         /// <summary>
         /// StringWriter reports UTF-16 by default. Overriding Encoding makes XmlSerializer declare
@@ -741,7 +743,8 @@ namespace SeeConnector
         public static string GetErrorMessage(Type objectType, int errorCode)
         {
             WebClient Client = new WebClient();
-            using (StreamReader reader = new StreamReader(Client.OpenRead("https://files.fabrikam.example/seeconnector/SEEErrors.xml")))
+            // SEECONNECTOR_ERRORS_URL points the catalogue elsewhere.
+            using (StreamReader reader = new StreamReader(Client.OpenRead(Environment.GetEnvironmentVariable("SEECONNECTOR_ERRORS_URL") ?? "https://files.fabrikam.example/seeconnector/SEEErrors.xml")))
             {
                 SEEErrors seeErrors = TraitementDivers.DeserializeXML<SEEErrors>(reader);
                 SEEError<string, string> seeError = seeErrors.GetErrorByCode($"{objectType.ToString()}:{errorCode}");

@@ -95,7 +95,7 @@ namespace SeeConnector.Company
                 foreach (RetourMessage rm in myResponse.message)
                 {
                     conf.CompteSEE = rm.apiUserEmail;
-                    conf.CleSEE = rm.publicKeyAlsazo;
+                    conf.CleSEE = rm.publicKeyAzuneed;
                     conf.IdSocieteSEE = rm.idCnyCreated;
                 }
                 

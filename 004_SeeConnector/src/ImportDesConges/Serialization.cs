@@ -55,7 +55,7 @@ namespace SeeConnector.ImportDesConges
         public string period { get; set; }
         public string idUser { get; set; }
         public string userDetail { get; set; }
-        public Id id { get; set; }
+        public Compteur.IdCompteur id { get; set; }
     }
     public class FiltreToSend
     {
