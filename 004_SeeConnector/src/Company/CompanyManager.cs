@@ -99,13 +99,13 @@ namespace SeeConnector.Company
         /// </summary>
         public static CompanyConfiguration LoadCompany(string aSocieteGUID, string aAccountSEE)
         {
-            string MySalt = GetSalt();
-            CompanyConfiguration MyConf = GetAllCompanies().FirstOrDefault(c => c.GUID == aSocieteGUID && HashAccount(c.CompteSEE, MySalt) == aAccountSEE);
+            CompanyStore MyStore = Load();
+            CompanyConfiguration MyConf = MyStore.Companies.FirstOrDefault(c => c.GUID == aSocieteGUID && HashAccount(c.CompteSEE, MyStore.Salt) == aAccountSEE);
             if (MyConf == null)
             {
                 throw new Exception("CompanyManager => LoadCompany : société inconnue " + aSocieteGUID);
             }
-            return MyConf;
+            return WithPrivateKey(MyConf, false);
         }
 
         /// <summary>
