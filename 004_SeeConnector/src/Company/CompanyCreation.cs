@@ -1,7 +1,5 @@
 using SeeConnector.Cryptography;
 using System;
-using System.Security.Cryptography;
-using System.Text;
 using System.Windows.Forms;
 
 namespace SeeConnector.Company
@@ -127,12 +125,7 @@ namespace SeeConnector.Company
 
                 // Only a salted hash of the account is returned to the caller. A 32-byte hash
                 // becomes a 44-character Base64 string.
-                using (SHA256 mySHA256 = SHA256.Create())
-                {
-                    string mixSEE = conf.CompteSEE + CompanyManager.GetSalt();
-                    byte[] hashValue = mySHA256.ComputeHash(Encoding.UTF8.GetBytes(mixSEE));
-                    myResult.CompteSEE = Convert.ToBase64String(hashValue);
-                }
+                myResult.CompteSEE = CompanyManager.HashAccount(conf.CompteSEE, CompanyManager.GetSalt());
 
                 // The configuration is persisted only after every field, including the keys, has
                 // been set.

@@ -90,7 +90,8 @@ namespace SeeConnector.Company
         /// </summary>
         public static CompanyConfiguration FindCompanyById(string aIdSocieteSEE)
         {
-            return GetAllCompanies().FirstOrDefault(c => c.IdSocieteSEE == aIdSocieteSEE);
+            CompanyConfiguration MyConf = Load().Companies.FirstOrDefault(c => c.IdSocieteSEE == aIdSocieteSEE);
+            return MyConf == null ? null : WithPrivateKey(MyConf, false);
         }
 
         /// <summary>
@@ -124,7 +125,10 @@ namespace SeeConnector.Company
             return Load().Salt;
         }
 
-        private static string HashAccount(string aCompteSEE, string aSalt)
+        /// <summary>
+        /// The salted account hash that CreationCompany returns and LoadCompany expects.
+        /// </summary>
+        internal static string HashAccount(string aCompteSEE, string aSalt)
         {
             using (SHA256 MySHA256 = SHA256.Create())
             {
