@@ -59,6 +59,15 @@ namespace Tests
         }
 
         [Fact]
+        public void RunOnAFolderImportsTheFilesTheFolderHoldsWhenItRuns()
+        {
+            string MyFolder = MakeFolder();
+            Import MyImport = new Import { Directory = MyFolder, Token = "jeton", ImportPreference = new Preference() };
+            File.WriteAllText(Path.Combine(MyFolder, "Beta", "absences.txt"), "data");
+            Assert.Equal("Import by _TOK with options 0\nCompany Alpha & Co: conges.txt, salaries.txt\nCompany Beta: absences.txt, salaries.txt", MyImport.Run());
+        }
+
+        [Fact]
         public void ScenariosAreAddedUpdatedReadByCodeAndDeleted()
         {
             string MyCode = PreferencesManager.AddPreference("Annuel", false, true, false, false, false, false, false);

@@ -105,6 +105,70 @@ namespace Tests
         }
 
         [Fact]
+        public void EmployeeWithAnEarlierEstablishmentGetsOneBankRowOfEachNumber()
+        {
+            Assert.True(Import(Dsn));
+            Scalar("DELETE FROM T_INFOBANQUE");
+            Scalar("INSERT INTO T_HST_ETABLISSEMENT (NumSalarie, CodeEtab, InfoEnCours) SELECT SA_CompteurNumero, '2    ', 0 FROM T_SAL WHERE MatriculeSalarie = '       101'");
+            try
+            {
+                Assert.True(Import(Dsn));
+                Assert.Equal("1 2", Scalar("SELECT string_agg(CAST(Numero AS varchar), ' ' ORDER BY Numero) FROM T_INFOBANQUE JOIN T_SAL ON NumSalarie = SA_CompteurNumero WHERE MatriculeSalarie = '       101'"));
+            }
+            finally
+            {
+                Scalar("DELETE FROM T_HST_ETABLISSEMENT WHERE InfoEnCours = 0");
+            }
+        }
+
+        [Fact]
+        public void ANewRiskWhenNoSlotIsFreeStillImports()
+        {
+            Assert.True(Import(Dsn));
+            Scalar("DELETE FROM T_TARIFICATIONAT WHERE Indice > 1");
+            string MyOtherRisk = Dsn.Substring(0, Dsn.IndexOf("'2900275123456'")) + Dsn.Substring(Dsn.IndexOf("'2900275123456'")).Replace("'722AC'", "'751AA'");
+            try
+            {
+                Assert.True(Import(MyOtherRisk));
+            }
+            finally
+            {
+                Scalar("DELETE FROM T_TARIFICATIONAT");
+            }
+        }
+
+        [Fact]
+        public void ReaderKeepsBothContractCodesAndFindsContractsPastOtherBlocks()
+        {
+            string MyDsn = Dsn.Replace("S21.G00.15.002,'P0942'\n", "S21.G00.15.002,'P0942'\nS21.G00.15.003,'D77'\n");
+            MyDsn = MyDsn.Insert(MyDsn.IndexOf("S21.G00.70.004"), "S21.G00.51.011,'002'\nS21.G00.51.013,'2500.00'\n");
+            MyDsn = MyDsn.Insert(MyDsn.LastIndexOf("S21.G00.40.001"), "S21.G00.31.001,'01012021'\n");
+            string MyFile = Path.GetTempFileName();
+            File.WriteAllText(MyFile, MyDsn);
+            LectureFichierDSN MyReader = new LectureFichierDSN();
+            MyReader.LoadFile(MyFile);
+            MyReader.DecompositionFichier();
+            MyReader.CloseFile();
+            File.Delete(MyFile);
+            Societe MySociete = new Societe();
+            MyReader.ExtractSociete(MySociete);
+            ContratSocial MyCompanyContract = MySociete.FListContratSociaux.GetContratSocial(0);
+            Assert.Equal("P0942 D77", MyCompanyContract.CodeOrganismeContratSocial + " " + MyCompanyContract.CodeDelegataire);
+            ListContratSocial MyContracts = MySociete.FEtablissement.FListFichePersonnel.GetFichePersonnel(0).FListContratSociaux;
+            Assert.Equal("1 OPT1 POP1 CS1", MyContracts.Count() + " " + MyContracts.GetContratSocial(0).CodeOption + " " + MyContracts.GetContratSocial(0).CodePopulation + " " + MyContracts.GetContratSocial(0).IdTechnique);
+            Assert.Equal("C102", MySociete.FEtablissement.FListFichePersonnel.GetFichePersonnel(1).FHstContrat.NumeroContrat);
+        }
+
+        [Fact]
+        public void RightAlignedCodesAndDecimalsOfAnyCultureKeepTheirValue()
+        {
+            Assert.Equal("        12", FonctionGenerale.AjouteEspace("12", "D", 10));
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("en-US");
+            Assert.Equal(1.1, FonctionGenerale.StrToDoubleMultiLanguage("1.10"));
+            Assert.Equal(2.5, FonctionGenerale.StrToDoubleMultiLanguage("2,50"));
+        }
+
+        [Fact]
         public void CodeMasksCheckEachPositionAndPadToTheLength()
         {
             Assert.Equal("       101", FonctionGenerale.VerifieFormat("101", "EEEEEEEEEE", 10, 1));

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using System.Xml.Linq;
 using SeeConnector;
 using SeeConnector.Company;
+using SeeConnector.Cryptography;
 using Xunit;
 
 namespace Tests
@@ -133,6 +134,17 @@ namespace Tests
             Assert.Equal(Company.Account, MyResult.Element("CompteSEE").Value);
             SeeConnectorCall.GetTokenSession(MyGuid, Company.Account, "TEST", false, out string MyToken);
             Assert.Equal("false", XDocument.Parse(Call("OptionSee", MyToken, "<DroitSee/>")).Root.Element("Connecteur").Value);
+        }
+
+        [Fact]
+        public void PublicKeyReadsBackAndAnAlteredStoredKeyIsRefused()
+        {
+            CompanyConfiguration MyConf = CompanyManager.GetAllCompanies().Single(c => c.GUID == Company.Guid);
+            Assert.False(new GestionCryptage().DonneKeyEnPKCS8Public(MyConf.PublicKeySage).IsPrivate);
+            AesGcmCryptageDecryptage MyCryptage = new AesGcmCryptageDecryptage(MyConf.GUID);
+            byte[] MyStored = Convert.FromBase64String(MyCryptage.CrypteData(MyConf.PrivateKeySage));
+            MyStored[MyStored.Length - 1] ^= 1;
+            Assert.Throws<DecryptExcpetion>(() => MyCryptage.DecrypteData(Convert.ToBase64String(MyStored)));
         }
 
         [Fact]

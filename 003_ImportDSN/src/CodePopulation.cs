@@ -72,7 +72,7 @@ namespace ImportDSN
                         ConnexionSql.NewParameter(cmd, "@CodeEtab", aCodeEtab);
                     }
 
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
             }
             catch

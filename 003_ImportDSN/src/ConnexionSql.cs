@@ -254,7 +254,7 @@ namespace ImportDSN
                     {
                         NewParameter(cmd, "@FSiren", aEtablissement.FSiren);
                         NewParameter(cmd, "@FNIC", aEtablissement.FNIC);
-                        cmd.ExecuteReader();
+                        cmd.ExecuteNonQuery();
                     }
                 }
             }
@@ -296,35 +296,35 @@ namespace ImportDSN
                     CreateDbCommand("DELETE FROM T_INFOBANQUE WHERE NumSalarie is NULL", ConnexionBasePaie)
                     )
                 {
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
 
 
-                // Each employee gets bank rows numbered 1 and 2 with country 'FRA'. The NOT IN
-                // test keeps each statement safe to run again.
+                // Each employee gets bank rows numbered 1 and 2 with country 'FRA', from the current
+                // establishment row only. The NOT IN test keeps each statement safe to run again.
                 using (var cmd =
-                    CreateDbCommand("INSERT INTO T_INFOBANQUE(NumSalarie, CodePays, CodeEtab, Numero) SELECT SA_CompteurNumero, 'FRA', CodeEtab, '1' FROM T_SAL join T_HST_ETABLISSEMENT ON(NumSalarie = SA_CompteurNumero) where SA_CompteurNumero not in (select NumSalarie FROM T_INFOBANQUE where numero = 1)", ConnexionBasePaie)
+                    CreateDbCommand("INSERT INTO T_INFOBANQUE(NumSalarie, CodePays, CodeEtab, Numero) SELECT SA_CompteurNumero, 'FRA', CodeEtab, '1' FROM T_SAL join T_HST_ETABLISSEMENT ON(NumSalarie = SA_CompteurNumero) where InfoEnCours = 1 and SA_CompteurNumero not in (select NumSalarie FROM T_INFOBANQUE where numero = 1)", ConnexionBasePaie)
                     )
                 {
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
                 using (var cmd =
-                    CreateDbCommand("INSERT INTO T_INFOBANQUE(NumSalarie, CodePays, CodeEtab, Numero) SELECT SA_CompteurNumero, 'FRA', CodeEtab, '2' FROM T_SAL join T_HST_ETABLISSEMENT ON(NumSalarie = SA_CompteurNumero) where SA_CompteurNumero not in (select NumSalarie FROM T_INFOBANQUE where numero = 2)", ConnexionBasePaie)
+                    CreateDbCommand("INSERT INTO T_INFOBANQUE(NumSalarie, CodePays, CodeEtab, Numero) SELECT SA_CompteurNumero, 'FRA', CodeEtab, '2' FROM T_SAL join T_HST_ETABLISSEMENT ON(NumSalarie = SA_CompteurNumero) where InfoEnCours = 1 and SA_CompteurNumero not in (select NumSalarie FROM T_INFOBANQUE where numero = 2)", ConnexionBasePaie)
                     )
                 {
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
                 using (var cmd =
                     CreateDbCommand("INSERT INTO T_ZONESLIBRES(NumSalarie) SELECT SA_CompteurNumero FROM T_SAL WHERE SA_CompteurNumero NOT IN(SELECT NumSalarie FROM T_ZONESLIBRES)", ConnexionBasePaie)
                     )
                 {
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
                 using (var cmd =
                     CreateDbCommand("INSERT INTO T_FLAGINTERNE(NumSalarie) SELECT SA_CompteurNumero FROM T_SAL WHERE SA_CompteurNumero NOT IN(SELECT NumSalarie FROM T_FLAGINTERNE)", ConnexionBasePaie)
                     )
                 {
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
                 // Creates IRCANTEC rows for indices 0 to 10 inclusive, which is 11 rows per
                 // employee.
@@ -336,7 +336,7 @@ namespace ImportDSN
                     {
                         NewParameter(cmd, "@Indice", i);
                         NewParameter(cmd, "@Indice2", i);
-                        cmd.ExecuteReader();
+                        cmd.ExecuteNonQuery();
                     }
                 }
                 // Each stop history gets T_Arret rows for indices 1 to 3.
@@ -348,7 +348,7 @@ namespace ImportDSN
                     {
                         NewParameter(cmd, "@Indice", i);
                         NewParameter(cmd, "@Indice2", i);
-                        cmd.ExecuteReader();
+                        cmd.ExecuteNonQuery();
                     }
                 }
 
@@ -359,7 +359,7 @@ namespace ImportDSN
                     // Positional binding means the name "DateValidite" is only a label. The single
                     // question mark receives this value.
                     FonctionGenerale.AddParamDate(cmd, "DateValidite", FonctionGenerale.CalculDateValidite(ConnexionBasePaie));
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
             }
             catch

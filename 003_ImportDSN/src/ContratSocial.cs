@@ -136,7 +136,7 @@ namespace ImportDSN
                     ConnexionSql.NewParameter(cmd, "@CodePrevoyance", IdContratSocial);
                     ConnexionSql.NewParameter(cmd, "@Intitule", IntituleContratSocial);
                     ConnexionSql.NewParameter(cmd, "@ReferenceDSN", Reference);
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
             }
             catch
@@ -186,7 +186,7 @@ namespace ImportDSN
                     // literal 1.
                     ConnexionSql.NewParameter(cmd, "@AdeclarerDSN", true);
                     ConnexionSql.NewParameter(cmd, "@CodeEtab", aCodeEtab);
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
             }
             catch

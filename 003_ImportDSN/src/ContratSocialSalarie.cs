@@ -80,7 +80,7 @@ namespace ImportDSN
           ConnexionSql.NewParameter(aUpdateDbCommand, "@NbEnfant", EnfantAyantDroit);
           ConnexionSql.NewParameter(aUpdateDbCommand, "@ReferenceDSN2", Reference);
           ConnexionSql.NewParameter(aUpdateDbCommand, "@NumSalarie", aNumSalarie);
-          aUpdateDbCommand.ExecuteReader();
+          aUpdateDbCommand.ExecuteNonQuery();
         }
 
         // Also copies the dependent-child count to the current T_HST_DADSU row of the employee.
@@ -90,7 +90,7 @@ namespace ImportDSN
         {
           ConnexionSql.NewParameter(aUpdateHST_DADSU, "@NbEnfant", EnfantCharge);
           ConnexionSql.NewParameter(aUpdateHST_DADSU, "@NumSalarie", aNumSalarie);
-          aUpdateHST_DADSU.ExecuteReader();
+          aUpdateHST_DADSU.ExecuteNonQuery();
         }
       }
       catch
@@ -121,7 +121,7 @@ namespace ImportDSN
           ConnexionSql.NewParameter(aInsertDbCommand, "@EnfantAyantDroit", AyantDroit);
           ConnexionSql.NewParameter(aInsertDbCommand, "@AutreAyantDroit", AyantDroitAutres);
           ConnexionSql.NewParameter(aInsertDbCommand, "@NbEnfant", EnfantAyantDroit);
-          aInsertDbCommand.ExecuteReader();
+          aInsertDbCommand.ExecuteNonQuery();
         }
 
         using (DbCommand OleDbUpdateHST_DADSU =
@@ -130,7 +130,7 @@ namespace ImportDSN
         {
           ConnexionSql.NewParameter(OleDbUpdateHST_DADSU, "@NbEnfant", EnfantCharge);
           ConnexionSql.NewParameter(OleDbUpdateHST_DADSU, "@NumSalarie", aNumSalarie);
-          OleDbUpdateHST_DADSU.ExecuteReader();
+          OleDbUpdateHST_DADSU.ExecuteNonQuery();
         }
       }
       catch

@@ -37,7 +37,7 @@ namespace ImportDSN
                     ConnexionSql.NewParameter(MyReq, "@IdConvention", IdConvention);
                     ConnexionSql.NewParameter(MyReq, "@LibelleConvention", LibelleConvention);
                     ConnexionSql.NewParameter(MyReq, "@CodeConvention", CodeConvention);
-                    MyReq.ExecuteReader();
+                    MyReq.ExecuteNonQuery();
                 }            
             }
             catch

@@ -25,7 +25,7 @@ namespace ImportDSN
                     // the question marks.
                     ConnexionSql.NewParameter(cmd, "@NumSal", aNumSal);
                     ConnexionSql.NewParameter(cmd, "@NumSal2", aNumSal);
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
             }
             catch
@@ -53,7 +53,7 @@ namespace ImportDSN
                     ConnexionSql.NewParameter(cmd, "@NumSal2", aNumSal);
                     ConnexionSql.NewParameter(cmd, "@CodeOp2", aCodeOp);
                     ConnexionSql.NewParameter(cmd, "@ElementCumul", aValue);
-                    cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
             }
             catch

@@ -197,7 +197,7 @@ namespace ImportDSN
                         ConnexionSql.NewParameter(myInsert, "@FBureanDistributeur", FBureanDistributeur);
                         ConnexionSql.NewParameter(myInsert, "@FCodePays", FonctionGenerale.FonctionCodePaysIso2ToCodePaysIso(aConnexionDB, FCodePays, ref myPays));
                         ConnexionSql.NewParameter(myInsert, "@FBureanDistributeurEtranger", FBureanDistributeurEtranger);
-                        myInsert.ExecuteReader();
+                        myInsert.ExecuteNonQuery();
                     }
 					// Default rate rows are created only for newly inserted establishments, never
 					// on update.
@@ -236,7 +236,7 @@ namespace ImportDSN
                     ConnexionSql.NewParameter(myUpdate, "@FBureanDistributeurEtranger", FBureanDistributeurEtranger);
                     ConnexionSql.NewParameter(myUpdate, "@FSiren", FSiren);
                     ConnexionSql.NewParameter(myUpdate, "@FNIC", FNIC);
-                    myUpdate.ExecuteReader();
+                    myUpdate.ExecuteNonQuery();
                 }
             }
             catch

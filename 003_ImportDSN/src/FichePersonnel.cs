@@ -76,7 +76,7 @@ namespace ImportDSN
                     using (DbCommand myInsert = ConnexionSql.CreateDbCommand(string.Format("INSERT INTO {0} (NumSalarie, InfoEnCours)VALUES(?,1)", TableAInitialiser[i]), aConnexionDB))
                     {
                         ConnexionSql.NewParameter(myInsert, "@FPNumSalarie", myNumSalarie);
-                        myInsert.ExecuteReader();
+                        myInsert.ExecuteNonQuery();
                     }
                 }
                 // Cumulative pay rows are initialised only on creation.

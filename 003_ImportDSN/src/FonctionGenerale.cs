@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.Common;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -225,7 +226,7 @@ namespace ImportDSN
             ConnexionSql.NewParameter(aDbCommand, "@FIndice", i);
             ConnexionSql.NewParameter(aDbCommand, "@FCodeRisque", "");
             ConnexionSql.NewParameter(aDbCommand, "@FTauxAT", 0);
-            aDbCommand.ExecuteReader();
+            aDbCommand.ExecuteNonQuery();
           }
         }
       }
@@ -236,14 +237,14 @@ namespace ImportDSN
     }
 
     /// <summary>
-    /// Tries a comma decimal separator first, then the text as given, so "1.5" and "1,5" parse the
-    /// same under a comma culture. Returns 0 when both attempts fail.
+    /// Tries a dot decimal separator first, whatever the culture, then the text as given, so "1.5"
+    /// and "1,5" parse the same. Returns 0 when both attempts fail.
     /// </summary>
     public static double StrToDoubleMultiLanguage(string aValue)
     {
       double aDouble;
 
-      if (!double.TryParse(aValue.Replace('.', ','), out aDouble))
+      if (!double.TryParse(aValue.Replace(',', '.'), NumberStyles.Float, CultureInfo.InvariantCulture, out aDouble))
         double.TryParse(aValue, out aDouble);
 
       return aDouble;
@@ -302,12 +303,14 @@ namespace ImportDSN
             aDbDataReader.Read();
 
             int I_Valeur = Convert.ToInt32(aDbDataReader.GetValue(aDbDataReader.GetOrdinal("Valeur")));
+            // The counter is read: the reader is closed before the update runs on the connection.
+            aDbDataReader.Close();
 
             using (DbCommand aDbCommandUpdateTable = ConnexionSql.CreateDbCommand(
               "Update T_GeneratorID set Valeur = ? where Classe = 'T_HST_Contrat'", aConnexionDB))
             {
               ConnexionSql.NewParameter(aDbCommandUpdateTable, "@Value", I_Valeur + 1);
-              aDbCommandUpdateTable.ExecuteReader();
+              aDbCommandUpdateTable.ExecuteNonQuery();
             }
 
             return I_Valeur;
@@ -319,7 +322,7 @@ namespace ImportDSN
             aConnexionDB)
         )
         {
-          aDbCommandInsertTable.ExecuteReader();
+          aDbCommandInsertTable.ExecuteNonQuery();
         }
       }
 
@@ -450,11 +453,11 @@ namespace ImportDSN
     {
       if (aAllignement == "G")
       {
-        aValue = (aValue + "          ").Substring(0, 10);
+        aValue = (aValue + "          ").Substring(0, aTailleChaine);
       }
       else
       {
-        aValue = (aValue + "          ").Substring((aValue + "          ").Length - 10, 10);
+        aValue = ("          " + aValue).Substring(("          " + aValue).Length - aTailleChaine, aTailleChaine);
       }
 
       return aValue;

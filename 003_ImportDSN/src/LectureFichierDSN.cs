@@ -47,13 +47,13 @@ namespace ImportDSN
                     string[] SplitLine;
                     String Value;
                     // A line looks like CODE,'value'. The value can itself hold commas, so every
-                    // piece after the first is joined back together. The commas themselves are
-                    // dropped: CODE,'a,b' gives 'ab' and becomes ab.
+                    // piece after the first is joined back together with its comma: CODE,'a,b'
+                    // gives 'a,b' and becomes a,b.
                     SplitLine =Line.Split(',');
                     Value = "";
                     for (int Cpt = 1; Cpt < SplitLine.Count();Cpt++)
                     {
-                        Value = Value + SplitLine[Cpt];
+                        Value = Value + (Cpt > 1 ? "," : "") + SplitLine[Cpt];
                     }
                     // Strips the first and last character, which are assumed to be the quote
                     // marks. A value shorter than two characters throws here, and that aborts the
@@ -118,7 +118,7 @@ namespace ImportDSN
             int Cpt = 0;
             int CptPre = 0;
             // Reads the suffix of the first element in the list. This is only a starting value,
-            // and it is overwritten once a block is reached.
+            // and it is overwritten at the start of each block.
             int ValueCpt = LastValueCodeDSN(FListElementFichier[Cpt].CodeDsn);
             try
             {
@@ -130,6 +130,8 @@ namespace ImportDSN
                 while (Cpt < FListElementFichier.Count() && FListElementFichier[Cpt].CodeDsn.Contains("S21.G00.15"))
                 {
                     ContratSocialSalarie MyContratSocial = new ContratSocialSalarie(TypeContratSocial.CSSociete);
+                    // The block starts at the suffix of its own first element.
+                    ValueCpt = LastValueCodeDSN(FListElementFichier[Cpt].CodeDsn);
                     // A block ends when the three-digit suffix stops increasing. For example, 001,
                     // 002, 005 and then 001 again starts a new contract.
                     while (Cpt < FListElementFichier.Count() && FListElementFichier[Cpt].CodeDsn.Contains("S21.G00.15") && (CptPre < ValueCpt))
@@ -137,7 +139,7 @@ namespace ImportDSN
                         switch (FListElementFichier[Cpt].CodeDsn)
                         {
                             case "S21.G00.15.002":
-                                MyContratSocial.CodeDelegataire = FListElementFichier[Cpt].ValueDsn;
+                                MyContratSocial.CodeOrganismeContratSocial = FListElementFichier[Cpt].ValueDsn;
                                 break;
                             case "S21.G00.15.003":
                                 MyContratSocial.CodeDelegataire = FListElementFichier[Cpt].ValueDsn;
@@ -364,13 +366,17 @@ namespace ImportDSN
             }
         }
         /// <summary>
-        /// Consumes only a contiguous run of contract codes starting at cpt. If the next element is
-        /// not a contract code, nothing is read and cpt is left unchanged.
+        /// Consumes one contiguous run of contract codes. Blocks between the employee and the
+        /// contract (such as S21.G00.31) are passed over, but never the next employee's block.
         /// </summary>
         public void ExtractListContrats(FichePersonnel aFichePersonnel, ref int cpt)
         {
             try
             {                
+                while ((cpt < FListElementFichier.Count()) && !FListElementFichier[cpt].CodeDsn.Contains("S21.G00.40") && !FListElementFichier[cpt].CodeDsn.Contains("S21.G00.30"))
+                {
+                    cpt = cpt + 1;
+                }
                 while ((cpt < FListElementFichier.Count()) && FListElementFichier[cpt].CodeDsn.Contains("S21.G00.40"))
                 {
                     switch (FListElementFichier[cpt].CodeDsn)
@@ -550,6 +556,9 @@ namespace ImportDSN
                 while (cpt < FListElementFichier.Count() && FListElementFichier[cpt].CodeDsn.Contains("S21.G00.70"))
                 {
                     ContratSocialSalarie MyContratSocial = new ContratSocialSalarie(TypeContratSocial.cSSalarie);
+                    // The block starts at the suffix of its own first element, not of the element
+                    // the skip above started from.
+                    ValueCpt = LastValueCodeDSN(FListElementFichier[cpt].CodeDsn);
                     // Cpt is the previous suffix; a smaller or equal suffix starts a new contract.
                     while (cpt < FListElementFichier.Count() && FListElementFichier[cpt].CodeDsn.Contains("S21.G00.70") && (Cpt < ValueCpt))
                     {

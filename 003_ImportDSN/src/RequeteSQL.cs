@@ -144,7 +144,7 @@ namespace ImportDSN
         public const string InsertFPMedecine = "INSERT INTO T_HST_MEDECINE(NumSalarie, Aptitude, InfoEnCours ) VALUES (?, 1, 1)";
 
         // Requete Code Entreprise de la T_FonctionEntreprise
-        public const string RecupereCodeEntreprise = "select TOP 1 Code From t_FonctionEntreprise where intitule like '?%'";
+        public const string RecupereCodeEntreprise = "select TOP 1 Code From t_FonctionEntreprise where intitule like ? + '%'";
 
         // Requete Code Convention de la T_ClassificationQualif
         public const string RecupereCodeConventionClassificationQualif = "SELECT Code, Convention FROM t_ClassificationQualif WHERE INTITULE = ? ";
@@ -231,10 +231,9 @@ namespace ImportDSN
         // Requetes pour le code Prevoyance par Etablissement
         public const string CodePrevoyanceEtablissementExist = "SELECT CASE WHEN EXISTS(SELECT * FROM T_PREVOYANCE_ETAB where ReferenceDSN = ? and CodeEtab = ?) THEN 1 ELSE 0 END";
         /// <summary>
-        /// The WHERE uses CodePrevoyance alone, with no site filter, so every site holding that
-        /// code is changed.
+        /// Only the row of that code on the given site is changed.
         /// </summary>
-        public const string CodePrevoyanceEtablissementUpdate = "UPDATE T_PREVOYANCE_ETAB SET CodePrevoyance = ?, DeclarerDSN = ? where CodePrevoyance = ?";
+        public const string CodePrevoyanceEtablissementUpdate = "UPDATE T_PREVOYANCE_ETAB SET CodePrevoyance = ?, DeclarerDSN = ? where CodePrevoyance = ? and CodeEtab = ?";
         /// <summary>
         /// Parameters in order: code, reference, flag, site.
         /// </summary>

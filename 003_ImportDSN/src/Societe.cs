@@ -52,7 +52,7 @@ namespace ImportDSN
                     // before the @Pays parameter below reads it.
                     ConnexionSql.NewParameter(cmd, "@FCodePays", FonctionGenerale.FonctionCodePaysIso2ToCodePaysIso(aConnexionDB, FCodePays, ref pays));
                     ConnexionSql.NewParameter(cmd, "@Pays", pays);
-                    IDataReader r = cmd.ExecuteReader();
+                    cmd.ExecuteNonQuery();
                 }
             }
             catch

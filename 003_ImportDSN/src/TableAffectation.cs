@@ -20,7 +20,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(myInsert, "@FPEmploiOccupe", EmploiOccupe);
                 FonctionGenerale.AddParamDate(myInsert, "DateEntreePoste", DateEntreePoste);
                 FonctionGenerale.AddParamDate(myInsert, "DateSortiePoste", DateFin);
-                myInsert.ExecuteReader();                
+                myInsert.ExecuteNonQuery();                
             }
         }
 
@@ -34,7 +34,7 @@ namespace ImportDSN
                 FonctionGenerale.AddParamDate(myUpdate, "DateEntreePoste", DateEntreePoste);
                 FonctionGenerale.AddParamDate(myUpdate, "DateSortiePoste", DateFin);
                 ConnexionSql.NewParameter(myUpdate, "@FPNumSalarie", aNumSalarie);
-                myUpdate.ExecuteReader();
+                myUpdate.ExecuteNonQuery();
             }
         }
 

@@ -22,7 +22,7 @@ namespace ImportDSN
                 FonctionGenerale.AddParamDate(myInsert, "CTDateDebutContrat", CTDateDebutContrat);
                 ConnexionSql.NewParameter(myInsert, "@FPNumeroContrat", NumeroContrat);
                 FonctionGenerale.AddParamDate(myInsert, "DateFin", DateFin);
-                myInsert.ExecuteReader();                
+                myInsert.ExecuteNonQuery();                
             }
         }
 
@@ -37,7 +37,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(myUpdate, "@FPNumeroContrat", NumeroContrat);
                 FonctionGenerale.AddParamDate(myUpdate, "DateFin", DateFin);
                 ConnexionSql.NewParameter(myUpdate, "@FPNumSalarie", aNumSalarie);
-                myUpdate.ExecuteReader();
+                myUpdate.ExecuteNonQuery();
             }
         }
 

@@ -67,7 +67,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(myInsert, "@MoisAncienBrancheOuSecteur", myMoisAnciennnete);
                 ConnexionSql.NewParameter(myInsert, "@MoisAncienneteEtablissement", myMoisAnciennnete);
                 ConnexionSql.NewParameter(myInsert, "@MoisAncienneteGroupe", myMoisAnciennnete);
-                myInsert.ExecuteReader();                
+                myInsert.ExecuteNonQuery();                
             }
         }
 
@@ -99,7 +99,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(myUpdate, "@MoisAncienneteEtablissement", myMoisAnciennnete);
                 ConnexionSql.NewParameter(myUpdate, "@MoisAncienneteGroupe", myMoisAnciennnete);
                 ConnexionSql.NewParameter(myUpdate, "@FPIdSalarie", aNumSalarie);
-                myUpdate.ExecuteReader();
+                myUpdate.ExecuteNonQuery();
             }
         }
 

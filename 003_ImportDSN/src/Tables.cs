@@ -29,7 +29,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FPNTT", FNTT);
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FAlsaceMosel", FonctionGenerale.GetValueComboMessXml("S0598", RegimeComplémentaire));
                 ConnexionSql.NewParameter(MyRequeteInsert, "@Cle", FonctionGenerale.CleSecuriteSociale(FNumeroSecu));
-                MyRequeteInsert.ExecuteReader();
+                MyRequeteInsert.ExecuteNonQuery();
             }
 
         }
@@ -46,7 +46,7 @@ namespace ImportDSN
                 // last to match the WHERE clause. Reordering these calls would write values into
                 // the wrong columns.
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPNumSalarie", aNumSalarie);
-                MyRequeteUpdate.ExecuteReader();
+                MyRequeteUpdate.ExecuteNonQuery();
             }
 
         }
@@ -81,7 +81,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FPPeriodicite", FonctionGenerale.GetValueComboMessXml("S0541",  "16"));
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FPModalite", FonctionGenerale.GetValueComboMessXml("S0543", "90"));
 
-                MyRequeteInsert.ExecuteReader();
+                MyRequeteInsert.ExecuteNonQuery();
             }
         }
 
@@ -95,7 +95,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPMotifExclusionDSN", MotifExclusionDSN);
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPTempsDeTravailMensuel", Constante.ConvertToByteArray(FonctionGenerale.StrToDoubleMultiLanguage(TempsDeTravailMensuel)));
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPNumSalarie", aNumSalarie);
-                MyRequeteUpdate.ExecuteReader();
+                MyRequeteUpdate.ExecuteNonQuery();
             }
 
         }
@@ -116,7 +116,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FPDateNaissance", FDateNaissance);
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FPDepartementNaissance", FDepartementNaissance);
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FPCodePaysDeNaissance", FCodePaysDeNaissance);
-                MyRequeteInsert.ExecuteReader();
+                MyRequeteInsert.ExecuteNonQuery();
             }
         }
 
@@ -128,7 +128,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPCodeDepartementNaissance", FDepartementNaissance);
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPCodePaysDeNaissance", FCodePaysDeNaissance);
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPNumSalarie", aNumSalarie);
-                MyRequeteUpdate.ExecuteReader();
+                MyRequeteUpdate.ExecuteNonQuery();
             }
 
         }
@@ -154,7 +154,7 @@ namespace ImportDSN
                 FonctionGenerale.AddParamDate(MyRequeteInsert, "DateFin", DateFin);
                 // The boolean becomes byte 1 or 0.
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FPLieuDeTravailDifferent", Convert.ToByte(LieuDeTravailDifferent));
-                MyRequeteInsert.ExecuteReader();
+                MyRequeteInsert.ExecuteNonQuery();
             }
         }
 
@@ -168,7 +168,7 @@ namespace ImportDSN
                 FonctionGenerale.AddParamDate(MyRequeteUpdate, "DateFin", DateFin);
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPLieuDeTravailDifferent", Convert.ToByte(LieuDeTravailDifferent));
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPNumSalarie", aNumSalarie);
-                MyRequeteUpdate.ExecuteReader();
+                MyRequeteUpdate.ExecuteNonQuery();
             }
         }
     }
@@ -191,7 +191,7 @@ namespace ImportDSN
                 FonctionGenerale.AddParamDate(MyRequeteInsert, "DateFin", DateFin);
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FPCodeDADSUConventionCollective", CodeDADSUConventionCollective);
                 FonctionGenerale.AddParamDate(MyRequeteInsert, "DateAnciennete", DateAnciennete);
-                MyRequeteInsert.ExecuteReader();
+                MyRequeteInsert.ExecuteNonQuery();
             }
         }
         public void UpdateInDB(DbConnection aConnexionDB, int aNumSalarie)
@@ -203,7 +203,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPCodeDADSUConventionCollective", CodeDADSUConventionCollective);
                 FonctionGenerale.AddParamDate(MyRequeteUpdate, "DateAnciennete", DateAnciennete);
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPNumSalarie", aNumSalarie);
-                MyRequeteUpdate.ExecuteReader();
+                MyRequeteUpdate.ExecuteNonQuery();
             }
 
         }
@@ -229,7 +229,7 @@ namespace ImportDSN
                 // of the generic combo lookup.
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FPCaisseCongePaye", FonctionGenerale.CaisseCongePaye("S0478" ,CaisseCongePaye));
                 ConnexionSql.NewParameter(MyRequeteInsert, "@TauxAT", IndiceTauxAt);
-                MyRequeteInsert.ExecuteReader();
+                MyRequeteInsert.ExecuteNonQuery();
             }
         }
 
@@ -242,7 +242,7 @@ namespace ImportDSN
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPCaisseCongePaye", FonctionGenerale.CaisseCongePaye("S0478", CaisseCongePaye));
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@TauxAT", IndiceTauxAt);
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPNumSalarie", aNumSalarie);
-                MyRequeteUpdate.ExecuteReader();
+                MyRequeteUpdate.ExecuteNonQuery();
             }
 
         }
@@ -362,7 +362,7 @@ namespace ImportDSN
                 // The seniority in months is computed from the entry date at the moment of
                 // writing. Running the import again later stores a larger value.
                 ConnexionSql.NewParameter(MyRequeteInsert, "@AncienneteProfession", FonctionGenerale.CalculMoisAnciennete(aConnexionDB, DateEntreeProfession));
-                MyRequeteInsert.ExecuteReader();
+                MyRequeteInsert.ExecuteNonQuery();
             }
         }
         
@@ -407,7 +407,7 @@ namespace ImportDSN
                 FonctionGenerale.AddParamDate(MyRequeteUpdate, "DateEntreeProfession", DateEntreeProfession);
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@AncienneteProfession", FonctionGenerale.CalculMoisAnciennete(aConnexionDB, DateEntreeProfession));
                 ConnexionSql.NewParameter(MyRequeteUpdate, "@FPNumSalarie", aNumSalarie);
-                MyRequeteUpdate.ExecuteReader();
+                MyRequeteUpdate.ExecuteNonQuery();
             }
             
         }
@@ -424,7 +424,7 @@ namespace ImportDSN
             using (DbCommand MyRequeteInsert = ConnexionSql.CreateDbCommand("INSERT INTO T_HST_MEDECINE(NumSalarie, Aptitude, InfoEnCours ) VALUES (?, 1, 1)", aConnexionDB))
             {
                 ConnexionSql.NewParameter(MyRequeteInsert, "@FPNumSalarie", aNumSalarie);
-                MyRequeteInsert.ExecuteReader();
+                MyRequeteInsert.ExecuteNonQuery();
             }
         }
     }

@@ -46,7 +46,8 @@ namespace ImportDSN
                     ConnexionSql.CreateDbCommand("SELECT MIN(Indice) as Indice FROM T_TARIFICATIONAT WHERE CodeEtab=? AND ( CodeRisque is null OR CodeRisque ='')", aConnexionDB))
                 {
                     ConnexionSql.NewParameter(aSelectDbCommand, "@FCodeEtab", aCodeEtab);
-                    return Convert.ToInt32(aSelectDbCommand.ExecuteScalar());
+                    object aIndice = aSelectDbCommand.ExecuteScalar();
+                    return aIndice is DBNull ? 0 : Convert.ToInt32(aIndice);
                 }
             }
             catch
@@ -99,7 +100,7 @@ namespace ImportDSN
                     ConnexionSql.NewParameter(aInsertDbCommand, "@FCodeRisque", FCodeRisque);
                     ConnexionSql.NewParameter(aInsertDbCommand, "@FTauxRisque",
                         FonctionGenerale.StrToDoubleMultiLanguage(FTauxRisque));
-                    aInsertDbCommand.ExecuteReader();
+                    aInsertDbCommand.ExecuteNonQuery();
                 }
             }
             catch
@@ -125,7 +126,7 @@ namespace ImportDSN
                     ConnexionSql.NewParameter(aInsertDbCommand, "@FCodeRisque", FCodeRisque);
 
                     ConnexionSql.NewParameter(aInsertDbCommand, "@FCodeEtab", FCodeEtab);
-                    aInsertDbCommand.ExecuteReader();
+                    aInsertDbCommand.ExecuteNonQuery();
                 }
             }
             catch
@@ -153,7 +154,7 @@ namespace ImportDSN
 
                     ConnexionSql.NewParameter(aInsertDbCommand, "@FIndice", FIndice);
                     ConnexionSql.NewParameter(aInsertDbCommand, "@FCodeEtab", FCodeEtab);
-                    aInsertDbCommand.ExecuteReader();
+                    aInsertDbCommand.ExecuteNonQuery();
                 }
             }
             catch

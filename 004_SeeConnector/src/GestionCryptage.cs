@@ -8,6 +8,7 @@ using Org.BouncyCastle.Security;
 using Org.BouncyCastle.Utilities;
 using Org.BouncyCastle.OpenSsl;
 using Org.BouncyCastle.Crypto.Engines;
+using Org.BouncyCastle.X509;
 
 namespace SeeConnector
 {
@@ -16,9 +17,8 @@ namespace SeeConnector
         public AsymmetricKeyParameter DonneKeyEnPKCS8Public(string aKey)
         {
             var inputKeyPublic = PublicKeyFactory.CreateKey(Convert.FromBase64String(aKey));
-            Pkcs8Generator pemPublicKey = new Pkcs8Generator(inputKeyPublic);
-
-            var PublicKey = pemPublicKey.Generate().Content;
+            // PKCS#8 holds private keys only: a public key goes through its SubjectPublicKeyInfo.
+            var PublicKey = SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(inputKeyPublic).GetDerEncoded();
             return PublicKeyFactory.CreateKey(PublicKey);
         }
         /// <summary>

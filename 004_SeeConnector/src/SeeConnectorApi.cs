@@ -440,16 +440,18 @@ namespace SeeConnector
                 {
                     i++;
                     this.UpdateProgressBar(i, (DataSendBody as IList).Count);
+                    // A failed send leaves no response, so the item is not given the previous one's.
+                    this.Response = null;
                     try
                     {
                         // A failed send is only logged, so one bad item does not stop the batch.
                         this.SendOneRequest(dataSend.DataSend);
                     }
-                    catch
+                    catch (Exception e)
                     {
-                        LogFactory.Debug($"ApiCall => SendRequest : {this.GetType()} ");
+                        LogFactory.Debug($"ApiCall => SendRequest : {this.GetType()} ", e);
                     }
-                    // Response is whatever SendOneRequest last stored.
+                    // Response is what SendOneRequest stored for this item, or null.
                     ListResponse.Add(new DataSendResult(dataSend, this.Response));
                 }
             }
@@ -742,8 +744,8 @@ namespace SeeConnector
         /// </summary>
         public static string GetErrorMessage(Type objectType, int errorCode)
         {
-            WebClient Client = new WebClient();
             // SEECONNECTOR_ERRORS_URL points the catalogue elsewhere.
+            using (WebClient Client = new WebClient())
             using (StreamReader reader = new StreamReader(Client.OpenRead(Environment.GetEnvironmentVariable("SEECONNECTOR_ERRORS_URL") ?? "https://files.fabrikam.example/seeconnector/SEEErrors.xml")))
             {
                 SEEErrors seeErrors = TraitementDivers.DeserializeXML<SEEErrors>(reader);
@@ -900,18 +902,21 @@ namespace SeeConnector
                     throw new Exception("ApiCallWithAuthentification failed", ex);
                 }
             }
+            // Only its configuration is read after the logon: its HTTP objects are released.
+            this.MyAuthentification.Dispose();
 
         }
 
         /// <summary>
         /// Without a token nothing is sent, and the stored authentication error remains the
-        /// response. The token header is added on every send because PostAsJsonAsync clears headers
-        /// after each post.
+        /// response. The token header is set again on every send because PostAsJsonAsync clears
+        /// headers after each post, and a GET leaves it in place.
         /// </summary>
         protected override void SendOneRequest(object dataToSend)
         {
             if (this.token != null)
             {
+                this.RemoveHeader("X-Auth-Token");
                 this.AddHeader("X-Auth-Token", token);
                 base.SendOneRequest(dataToSend);
             }
@@ -1020,7 +1025,7 @@ namespace SeeConnector
             DataAuthentification data = new DataAuthentification(companyConfig.CompteSEE
                 , companyConfig.CodeInterne
                 , companyConfig.IdSocieteSEE
-                , System.DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'")
+                , System.DateTime.UtcNow.ToString("yyyy-MM-dd'T'HH:mm:ss.fff'Z'")
                 );
             return data;
         }
@@ -1157,8 +1162,8 @@ namespace SeeConnector
         }
 
         /// <summary>
-        /// On code 2000 the token is the first entry of message. Any other code yields null, which
-        /// Result() serializes as an empty document.
+        /// On code 2000 the token is the first entry of message. Any other code yields the result
+        /// with that code and status and no token.
         /// </summary>
         protected override object ProcessObjectResult(object objectResult, object OneResponse)
         {
@@ -1174,7 +1179,9 @@ namespace SeeConnector
                     result.Token = response.message[0];
                     return objectResult;
                 }
-                return null;
+                result.CodeRetour = response.Code;
+                result.Status = response.Status;
+                return objectResult;
             }
             return null;
         }

@@ -184,12 +184,13 @@ namespace ConnectImport.Core
                 UserCredential.Password = _token;
             }
 
-            IntPtr unsecureCredentialLogin = Marshal.SecureStringToBSTR(UserCredential.Password);
             string[] c = GetCnyPasswordList();
+            IntPtr unsecureCredentialLogin = Marshal.SecureStringToBSTR(UserCredential.Password);
             try
             {
-                // A null tree means the import runs from the folder path.
-                if (null == importTree)
+                // A folder that is set means the import runs from the folder path; its tree only
+                // gives the company passwords.
+                if (!String.IsNullOrEmpty(directory))
                 {
                     if ("" == ImportPreference.Code)
                     {

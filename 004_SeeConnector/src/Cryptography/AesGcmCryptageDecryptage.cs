@@ -160,7 +160,7 @@ namespace SeeConnector.Cryptography
                 byte[] combinedData = Convert.FromBase64String(Data);
 
                 // Input shorter than 16 bytes gives a negative length; the general catch then
-                // returns "".
+                // throws DecryptExcpetion.
                 byte[] iv = new byte[16];
                 byte[] encryptedBytes = new byte[combinedData.Length - iv.Length];
 
@@ -192,7 +192,7 @@ namespace SeeConnector.Cryptography
                 else { throw new DecryptExcpetion("Unable to Decrypt"); }
             }
             catch (DecryptExcpetion) { Out = ""; throw; }
-            catch { Out = ""; }
+            catch { Out = ""; throw new DecryptExcpetion("Unable to Decrypt"); }
 
             return Out;
         }

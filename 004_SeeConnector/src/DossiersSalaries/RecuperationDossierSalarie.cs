@@ -100,8 +100,8 @@ namespace SeeConnector.DossiersSalaries
             ResultDossierSalarie Result = new ResultDossierSalarie();
 
             Result.CodeRetour = MyGetFichierResponse.Code;
-            // Trame de dossier salarié
-            Result.CheminFichier = MyGetFichierResponse.message[0];
+            // Trame de dossier salarié; an error answer has none.
+            Result.CheminFichier = MyGetFichierResponse.message?.FirstOrDefault();
             return Result;
         }
 

@@ -55,8 +55,9 @@ namespace SeeConnector.DroitSee
             ResponseDroitSee MyGetDroitSee= (ResponseDroitSee)response;
             Result.CodeRetour = MyGetDroitSee.Code;
             // Ids that are not listed are ignored. If a product is missing, its flag keeps its
-            // default value. If a product appears twice, the last one wins.
-            for (int i = 0; i < MyGetDroitSee.message[0].companyProductSubscription.Length; i++)
+            // default value. If a product appears twice, the last one wins. An error answer
+            // without a company, or a company without subscriptions, leaves every flag false.
+            for (int i = 0; i < (MyGetDroitSee.message?.FirstOrDefault()?.companyProductSubscription?.Length ?? 0); i++)
             {
                 switch (MyGetDroitSee.message[0].companyProductSubscription[i].id.idProduct)
                 {

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using System.Xml.Linq;
 
@@ -80,8 +81,8 @@ namespace SeeConnector.Evenements
             ResponseMarquageEvenement myResponse = (ResponseMarquageEvenement)response;
             ResultMarquageEvenement marquageEvenement1 = new ResultMarquageEvenement();
             marquageEvenement1.CodeRetour = myResponse.Code;
-            // The first message element holds the path of the export file.
-            marquageEvenement1.CheminFichier = myResponse.message[0];
+            // The first message element holds the path of the export file; an error answer has none.
+            marquageEvenement1.CheminFichier = myResponse.message?.FirstOrDefault();
             return marquageEvenement1;
         }
 
