@@ -192,7 +192,7 @@ namespace SeeConnector.Cryptography
                 else { throw new DecryptExcpetion("Unable to Decrypt"); }
             }
             catch (DecryptExcpetion) { Out = ""; throw; }
-            catch { Out = ""; throw new DecryptExcpetion("Unable to Decrypt"); }
+            catch { throw new DecryptExcpetion("Unable to Decrypt"); }
 
             return Out;
         }
