@@ -1,5 +1,5 @@
 // STAND-IN: replaces the maker's update-client library (not to be had here) with the members that
-// 001_AutoUpdateWrapper uses. The feed it reads is this stand-in's own plain format: one release a
+// AutoUpdateWrapper uses. The feed it reads is this stand-in's own plain format: one release a
 // line, "product;version;locale;yyyy-MM-dd;download address", blank lines and "#" lines skipped.
 using System;
 using System.Globalization;
