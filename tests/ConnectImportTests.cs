@@ -9,7 +9,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// 002's Core and Model against the engine's stand-in (libConnectImport.so).
+    /// ConnectImport's Core and Model against the engine's stand-in (libConnectImport.so).
     /// </summary>
     public class ConnectImportTests
     {

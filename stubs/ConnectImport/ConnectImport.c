@@ -1,5 +1,5 @@
 /* STAND-IN for the native import engine ConnectImport.dll (its maker's, not to be had here), with
- * the functions 002_ConnectImport calls. GetImportTree lists a folder (each subfolder a company,
+ * the functions ConnectImport calls. GetImportTree lists a folder (each subfolder a company,
  * each file in it a file to import); the import calls walk that tree, report progress for each
  * company and file, and answer what they would import; the scenarios live as long as the process.
  * Every returned string is malloc'ed: the caller's marshaller frees it. */
