@@ -90,11 +90,10 @@ namespace ConnectImport.Core
             set
             {
                 this._token.Clear();
-                var unsecureToken = value;
 
-                for (int i = 0; i < unsecureToken.Length; i++)
+                for (int i = 0; i < value.Length; i++)
                 {
-                    char c = unsecureToken[i];
+                    char c = value[i];
                     this._token.AppendChar(c);
                 }
                 
@@ -148,25 +147,25 @@ namespace ConnectImport.Core
         /// </summary>
         private String[] GetCnyPasswordList()
         {
-            List<string> l;
+            List<string> passwords;
             try
             {
-                l = new List<string>();
+                passwords = new List<string>();
 
                 foreach (Company c in importTree.Children)
                 {
                     // Each BSTR is freed right after it is copied, so no unmanaged copy of the
                     // password outlives a loop step.
                     IntPtr credentialToken = Marshal.SecureStringToBSTR(c.Password);
-                    l.Add(Marshal.PtrToStringBSTR(credentialToken));
+                    passwords.Add(Marshal.PtrToStringBSTR(credentialToken));
                     Marshal.FreeBSTR(credentialToken);
                 }
 
-                return l.ToArray();
+                return passwords.ToArray();
             }
             finally
             {
-                l = null;
+                passwords = null;
             }
         }
          
@@ -184,8 +183,8 @@ namespace ConnectImport.Core
                 UserCredential.Password = _token;
             }
 
-            string[] c = GetCnyPasswordList();
-            IntPtr unsecureCredentialLogin = Marshal.SecureStringToBSTR(UserCredential.Password);
+            string[] companyPasswords = GetCnyPasswordList();
+            IntPtr unsecureCredentialPassword = Marshal.SecureStringToBSTR(UserCredential.Password);
             try
             {
                 // A folder that is set means the import runs from the folder path; its tree only
@@ -194,26 +193,26 @@ namespace ConnectImport.Core
                 {
                     if ("" == ImportPreference.Code)
                     {
-                        return ConnectImportDll.ImportFolderOptions(directory, UserCredential.Login, Marshal.PtrToStringBSTR(unsecureCredentialLogin),
-                                                                     c, GetOptions(), ShowProgress);
+                        return ConnectImportDll.ImportFolderOptions(directory, UserCredential.Login, Marshal.PtrToStringBSTR(unsecureCredentialPassword),
+                                                                     companyPasswords, GetOptions(), ShowProgress);
                     }
-                    return ConnectImportDll.ImportFolderScenario(directory, UserCredential.Login, Marshal.PtrToStringBSTR(unsecureCredentialLogin),
-                                                                    c, ImportPreference.Code, ShowProgress);
+                    return ConnectImportDll.ImportFolderScenario(directory, UserCredential.Login, Marshal.PtrToStringBSTR(unsecureCredentialPassword),
+                                                                    companyPasswords, ImportPreference.Code, ShowProgress);
                 }
                 if ("" == ImportPreference.Code)
                 {
-                    return ConnectImportDll.ImportByImportTreeOptions(importTree.ToString(), UserCredential.Login, Marshal.PtrToStringBSTR(unsecureCredentialLogin), 
-                                                                      c, GetOptions(), ShowProgress);
+                    return ConnectImportDll.ImportByImportTreeOptions(importTree.ToString(), UserCredential.Login, Marshal.PtrToStringBSTR(unsecureCredentialPassword), 
+                                                                      companyPasswords, GetOptions(), ShowProgress);
                 }
-                return ConnectImportDll.ImportByImportTreeScenario(importTree.ToString(), UserCredential.Login, Marshal.PtrToStringBSTR(unsecureCredentialLogin), 
-                                                                   c, ImportPreference.Code, ShowProgress);
+                return ConnectImportDll.ImportByImportTreeScenario(importTree.ToString(), UserCredential.Login, Marshal.PtrToStringBSTR(unsecureCredentialPassword), 
+                                                                   companyPasswords, ImportPreference.Code, ShowProgress);
             }
             finally
             {
                 // Freed only after the engine call has returned, since the password string is
                 // built from this BSTR inside the try.
-                Marshal.FreeBSTR(unsecureCredentialLogin);
-                c = null;
+                Marshal.FreeBSTR(unsecureCredentialPassword);
+                companyPasswords = null;
             }
         }
 
