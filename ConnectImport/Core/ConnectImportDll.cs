@@ -23,7 +23,7 @@ namespace ConnectImport.Core
 
         [DllImport("ConnectImport.dll", CallingConvention = CallingConvention.StdCall, CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        public static extern string ImportFolderOptions([MarshalAs(UnmanagedType.LPStr)] String aImportTree, [MarshalAs(UnmanagedType.LPStr)] string aUser, [MarshalAs(UnmanagedType.LPStr)] string aPassword,
+        public static extern string ImportFolderOptions([MarshalAs(UnmanagedType.LPStr)] String aFolder, [MarshalAs(UnmanagedType.LPStr)] string aUser, [MarshalAs(UnmanagedType.LPStr)] string aPassword,
                                                    [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPStr, SizeParamIndex = 1)] String[] aPassSoc, int Options, ProcDefShowProgress showProgressCallBack);
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace ConnectImport.Core
         
         [DllImport("ConnectImport.dll", CallingConvention = CallingConvention.StdCall, CharSet = System.Runtime.InteropServices.CharSet.Ansi)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        public static extern string ImportFolderScenario([MarshalAs(UnmanagedType.LPStr)] String aImportTree, [MarshalAs(UnmanagedType.LPStr)] string aUser, [MarshalAs(UnmanagedType.LPStr)] string aPassword,
+        public static extern string ImportFolderScenario([MarshalAs(UnmanagedType.LPStr)] String aFolder, [MarshalAs(UnmanagedType.LPStr)] string aUser, [MarshalAs(UnmanagedType.LPStr)] string aPassword,
                                                        [MarshalAs(UnmanagedType.LPArray, ArraySubType = UnmanagedType.LPStr, SizeParamIndex = 1)] String[] aPassSoc, [MarshalAs(UnmanagedType.LPStr)] string aCodeScenario, 
                                                        ProcDefShowProgress showProgressCallBack);
 
@@ -54,5 +54,5 @@ namespace ConnectImport.Core
     /// returns, which the ShowProgress property ensures.
     /// </summary>
     [UnmanagedFunctionPointer(CallingConvention.StdCall)]
-    public delegate void ProcDefShowProgress(int IntiProgress, int itemCompany, int itemFile);
+    public delegate void ProcDefShowProgress(int initProgress, int itemCompany, int itemFile);
 }

@@ -114,7 +114,7 @@ namespace ConnectImport.ViewModel
         }
 
         /// <summary>
-        /// The engine's progress callback: a company's first call (IntiProgress set) restarts the
+        /// The engine's progress callback: a company's first call (initProgress set) restarts the
         /// file bar with that company's file count.
         /// </summary>
         private void OnProgress(int aInitProgress, int aItemCompany, int aItemFile)

@@ -10,7 +10,7 @@
 #include <string.h>
 #include <sys/stat.h>
 
-typedef void (*ProcDefShowProgress)(int IntiProgress, int itemCompany, int itemFile);
+typedef void (*ProcDefShowProgress)(int initProgress, int itemCompany, int itemFile);
 
 typedef struct { char *text; size_t length; } Buffer;
 
