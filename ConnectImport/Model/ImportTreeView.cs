@@ -44,10 +44,10 @@ namespace ConnectImport.Model
         /// </summary>
         public override string ToString()
         {
-            var x = (Encoding)Encoding.GetEncoding("ISO-8859-1");
+            Encoding encoding = Encoding.GetEncoding("ISO-8859-1");
             var settings = new System.Xml.XmlWriterSettings()
             {
-                Encoding = x
+                Encoding = encoding
             };
 
 
@@ -59,7 +59,7 @@ namespace ConnectImport.Model
                 var serializer = new XmlSerializer(typeof(ObservableCollection<Company>), new XmlRootAttribute("Companies"));
                 serializer.Serialize(xmlWriter, Children);
 
-                return x.GetString(stream.ToArray());
+                return encoding.GetString(stream.ToArray());
             }
             
         }
@@ -68,9 +68,9 @@ namespace ConnectImport.Model
         /// The argument is the XML text itself, not a path. GetImportTree produces it, and it must
         /// deserialize as Companies.
         /// </summary>
-        public ImportTreeView(string importFolder)
+        public ImportTreeView(string importTreeXml)
         {
-            System.IO.StringReader sr = new System.IO.StringReader(importFolder);
+            System.IO.StringReader sr = new System.IO.StringReader(importTreeXml);
             XmlSerializer deserializer = new XmlSerializer(typeof(Companies));
             children = (Companies)deserializer.Deserialize(sr);
         }

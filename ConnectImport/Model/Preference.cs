@@ -268,15 +268,15 @@ namespace ConnectImport.Model
 
         [DllImport("ConnectImport.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
         [return: MarshalAs(UnmanagedType.LPStr)]
-        private static extern string AddScenario([MarshalAs(UnmanagedType.LPStr)] string aScenarionName, bool aWithUpdate, bool aMakeHisto
+        private static extern string AddScenario([MarshalAs(UnmanagedType.LPStr)] string aScenarioName, bool aWithUpdate, bool aMakeHisto
                                                 , bool a4DigitYear, bool aCalcAnciennete, bool aAlwaysCreateEvt, bool aImportVentilAnnulRemp, bool aDeleteAfterImport);
 
         [DllImport("ConnectImport.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-        private static extern void UpdateScenario([MarshalAs(UnmanagedType.LPStr)] string aScenarionCode, [MarshalAs(UnmanagedType.LPStr)] string aScenarionName, bool aWithUpdate, bool aMakeHisto
+        private static extern void UpdateScenario([MarshalAs(UnmanagedType.LPStr)] string aScenarioCode, [MarshalAs(UnmanagedType.LPStr)] string aScenarioName, bool aWithUpdate, bool aMakeHisto
                                                     , bool a4DigitYear, bool aCalcAnciennete, bool aAlwaysCreateEvt, bool aImportVentilAnnulRemp, bool aDeleteAfterImport);
 
         [DllImport("ConnectImport.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi)]
-        private static extern void DeleteScenario([MarshalAs(UnmanagedType.LPStr)] string aScenarionCode);
+        private static extern void DeleteScenario([MarshalAs(UnmanagedType.LPStr)] string aScenarioCode);
 
         /// <summary>
         /// Reads the scenarios from the native engine on every call, so the result reflects the

@@ -4,7 +4,7 @@ namespace ConnectImport.View {
         
         public ImportWindow() {
             this.InitializeComponent();
-            this.DataContext = new ConnectImport.ViewModel.ImportViewModel();;
+            this.DataContext = new ConnectImport.ViewModel.ImportViewModel();
         }
         
         

@@ -4,7 +4,7 @@ namespace ConnectImport.View {
         
         public LoginView() {
             this.InitializeComponent();
-            this.DataContext = new ConnectImport.ViewModel.LoginViewModel();;
+            this.DataContext = new ConnectImport.ViewModel.LoginViewModel();
         }
         
         private void PasswordBox_PasswordChanged(object sender, System.Windows.RoutedEventArgs e)
