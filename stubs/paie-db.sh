@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # STAND-IN for the payroll program's SQL Server database: starts a PostgreSQL cluster in a
-# temporary folder on 127.0.0.1 with 003_ImportDSN/PaieSchema.sql loaded, and the SqlServerProxy
+# temporary folder on 127.0.0.1 with ImportDSN/PaieSchema.sql loaded, and the SqlServerProxy
 # in front of it. `paie-db.sh start` prints the ODBC connection string; `paie-db.sh stop` ends both.
 # PAIE_DB_PORT (default 55433) is the proxy's port, PostgreSQL listens on the next one.
 set -euo pipefail
@@ -17,7 +17,7 @@ case "${1:-}" in
     as_pg "$pgbin/pg_ctl" -D "$state/data" -l "$state/postgres.log" -w \
       -o "-p $((port + 1)) -k $state -c listen_addresses=127.0.0.1" start >/dev/null
     psql -q -h 127.0.0.1 -p $((port + 1)) -U postgres -c "CREATE ROLE paie LOGIN" -c "CREATE DATABASE paie OWNER paie"
-    psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -p $((port + 1)) -U paie -d paie -f "$root/003_ImportDSN/PaieSchema.sql"
+    psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -p $((port + 1)) -U paie -d paie -f "$root/ImportDSN/PaieSchema.sql"
     nohup mono "$root/stubs/SqlServerProxy/bin/Debug/net48/SqlServerProxy.exe" "$port" $((port + 1)) > "$state/proxy.log" 2>&1 &
     echo $! > "$state/proxy.pid"
     for _ in $(seq 50); do grep -q listening "$state/proxy.log" && break; sleep 0.2; done

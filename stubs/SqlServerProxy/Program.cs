@@ -1,6 +1,6 @@
 // STAND-IN for the payroll database's SQL Server, which can't be had here: a proxy on 127.0.0.1
 // between psqlODBC (UseServerSidePrepare=0, so whole statements with their values arrive) and a
-// PostgreSQL server. It rewrites the SQL Server forms that 003_ImportDSN's SQL uses (IsNull, TOP n,
+// PostgreSQL server. It rewrites the SQL Server forms that ImportDSN's SQL uses (IsNull, TOP n,
 // CONVERT(type, x), IF NOT EXISTS (...) BEGIN ... END, INSERT without INTO) into PostgreSQL and
 // passes everything else through unchanged.
 // Usage: SqlServerProxy <listen port> <PostgreSQL port>   (SQLPROXY_LOG=1 prints each statement)
