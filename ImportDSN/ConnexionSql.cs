@@ -58,12 +58,12 @@ namespace ImportDSN
         /// The provider is read again from the connection string on every call, so the command type
         /// always matches the concrete connection class.
         /// </summary>
-        public static DbCommand CreateDbCommand(string a, DbConnection c)
+        public static DbCommand CreateDbCommand(string aRequete, DbConnection aConnexion)
         {
-            switch (GetProvider(c.ConnectionString))
+            switch (GetProvider(aConnexion.ConnectionString))
             {
-                case "SQLOLEDB.1": {return new OleDbCommand(a, (OleDbConnection)c); }
-                case "MSDASQL": {return new OdbcCommand(a, (OdbcConnection)c); }
+                case "SQLOLEDB.1": {return new OleDbCommand(aRequete, (OleDbConnection)aConnexion); }
+                case "MSDASQL": {return new OdbcCommand(aRequete, (OdbcConnection)aConnexion); }
 
                 default: throw new Exception("provider inconnu");
             }

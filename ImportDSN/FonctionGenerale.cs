@@ -34,8 +34,8 @@ namespace ImportDSN
           MessXml = (from d in _xdoc.Root.Elements("object")
             select new ElementMess()
             {
-              Code = d.Element("Code").Value.ToString(),
-              Libelle = d.Element("Libelle").Value.ToString()
+              Code = d.Element("Code").Value,
+              Libelle = d.Element("Libelle").Value
             }).ToList();
         }
       }
@@ -61,7 +61,7 @@ namespace ImportDSN
       {
         // Assumes the matching Code has at least one character after aCodeCombo; otherwise
         // Substring throws.
-        int aEntier = Convert.ToChar(Tmp.Code.Substring(aCodeCombo.Length, 1)) - (int) 'A';
+        int aEntier = Convert.ToChar(Tmp.Code.Substring(aCodeCombo.Length, 1)) - 'A';
         return aEntier.ToString();
       }
 
@@ -263,28 +263,28 @@ namespace ImportDSN
     /// <summary>
     /// A null value is passed to NewParameter as null.
     /// </summary>
-    public static void AddParamDate(DbCommand aOleDbCommand, string aName, string aValue)
+    public static void AddParamDate(DbCommand aDbCommand, string aName, string aValue)
     {
       if (aValue != null)
-        ConnexionSql.NewParameter(aOleDbCommand, "@" + aName, Convert.ToDateTime(StrToDateTimeFileDSN(aValue)));
+        ConnexionSql.NewParameter(aDbCommand, "@" + aName, StrToDateTimeFileDSN(aValue));
       else
-        ConnexionSql.NewParameter(aOleDbCommand, "@" + aName, aValue);
+        ConnexionSql.NewParameter(aDbCommand, "@" + aName, aValue);
     }
 
-    public static void AddParamByte(DbCommand aOleDbCommand, string aName, string aValue)
+    public static void AddParamByte(DbCommand aDbCommand, string aName, string aValue)
     {
       if (aValue != null)
-        ConnexionSql.NewParameter(aOleDbCommand, "@" + aName, Convert.ToByte(aValue));
+        ConnexionSql.NewParameter(aDbCommand, "@" + aName, Convert.ToByte(aValue));
       else
-        ConnexionSql.NewParameter(aOleDbCommand, "@" + aName, aValue);
+        ConnexionSql.NewParameter(aDbCommand, "@" + aName, aValue);
     }
 
-    public static void AddParamDouble(DbCommand aOleDbCommand, string aName, string aValue)
+    public static void AddParamDouble(DbCommand aDbCommand, string aName, string aValue)
     {
       if (aValue != null)
-        ConnexionSql.NewParameter(aOleDbCommand, "@" + aName, StrToDoubleMultiLanguage(aValue));
+        ConnexionSql.NewParameter(aDbCommand, "@" + aName, StrToDoubleMultiLanguage(aValue));
       else
-        ConnexionSql.NewParameter(aOleDbCommand, "@" + aName, aValue);
+        ConnexionSql.NewParameter(aDbCommand, "@" + aName, aValue);
     }
 
     /// <summary>
@@ -335,7 +335,7 @@ namespace ImportDSN
     /// </summary>
     public static string CaisseCongePaye(string aComboBox, string aValue)
     {
-      List<string> aListApernameInRendarex = new List<string>() {
+      List<string> aListCodesCaisse = new List<string>() {
         "01", "02", "04", "07", "12", "15", "18", "20", "23", "24", "25", "26", "27", "34", "37"
       };
       switch (aValue)
@@ -343,7 +343,7 @@ namespace ImportDSN
         case "97": return GetValueComboMessXml(aComboBox, "02");
         case "98": return GetValueComboMessXml(aComboBox, "03");
         default:
-          if (aListApernameInRendarex.Contains(aValue))
+          if (aListCodesCaisse.Contains(aValue))
             return GetValueComboMessXml(aComboBox, "01");
           break;
       }
