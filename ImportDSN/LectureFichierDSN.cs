@@ -161,7 +161,7 @@ namespace ImportDSN
                         // ends on a contract element, this indexes past the end and throws.
                         ValueCpt = LastValueCodeDSN(FListElementFichier[Cpt].CodeDsn);
                     }
-                    aListContratSocial.add(MyContratSocial);
+                    aListContratSocial.Add(MyContratSocial);
                     CptPre = 0;
                 }
                 Console.WriteLine("Fin Chargement Contrat Sociaux Société");
@@ -541,7 +541,7 @@ namespace ImportDSN
         /// </summary>
         public void ExtractConstratsSociauxSalarie(ListContratSocial aListContratSocial, ref int cpt)
         {
-            int Cpt = 0;
+            int CptPre = 0;
             // Read before the bounds check. If cpt already equals the list count, this throws
             // outside the try block.
             int ValueCpt = LastValueCodeDSN(FListElementFichier[cpt].CodeDsn);
@@ -559,8 +559,8 @@ namespace ImportDSN
                     // The block starts at the suffix of its own first element, not of the element
                     // the skip above started from.
                     ValueCpt = LastValueCodeDSN(FListElementFichier[cpt].CodeDsn);
-                    // Cpt is the previous suffix; a smaller or equal suffix starts a new contract.
-                    while (cpt < FListElementFichier.Count() && FListElementFichier[cpt].CodeDsn.Contains("S21.G00.70") && (Cpt < ValueCpt))
+                    // CptPre is the previous suffix; a smaller or equal suffix starts a new contract.
+                    while (cpt < FListElementFichier.Count() && FListElementFichier[cpt].CodeDsn.Contains("S21.G00.70") && (CptPre < ValueCpt))
                     {
                         switch (FListElementFichier[cpt].CodeDsn)
                         {
@@ -600,14 +600,14 @@ namespace ImportDSN
                             default:
                                 break;
                         }
-                        Cpt = ValueCpt;
+                        CptPre = ValueCpt;
                         cpt = cpt + 1;
                         // Unchecked look-ahead. If the file ends on one of these elements, this
                         // indexes past the end and throws.
                         ValueCpt = LastValueCodeDSN(FListElementFichier[cpt].CodeDsn);
                     }
-                    aListContratSocial.add(MyContratSocial);
-                    Cpt = 0;
+                    aListContratSocial.Add(MyContratSocial);
+                    CptPre = 0;
                 }
                 Console.WriteLine("Fin Chargement Contrat Sociaux Salarie");
             }

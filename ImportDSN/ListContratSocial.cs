@@ -10,7 +10,7 @@ namespace ImportDSN
   {
     public List<ContratSocialSalarie> FListContratSociaux = new List<ContratSocialSalarie>();
 
-    public void add(ContratSocialSalarie aContratSociaux)
+    public void Add(ContratSocialSalarie aContratSociaux)
     {
       FListContratSociaux.Add(aContratSociaux);
     }
