@@ -124,7 +124,7 @@ namespace ImportDSN
                 // The code is allocated before the insert, so two concurrent imports could pick
                 // the same free code.
                 IdContratSocial = GetCodePrevoyance(aConnexionDB);
-                IntituleContratSocial = "Contrat Social " + IdContratSocial.ToString();
+                IntituleContratSocial = "Contrat Social " + IdContratSocial;
                 // The label is written to the console as a progress trace.
                 Console.WriteLine(IntituleContratSocial);
                 using (var cmd =

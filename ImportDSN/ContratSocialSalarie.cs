@@ -124,13 +124,13 @@ namespace ImportDSN
           aInsertDbCommand.ExecuteNonQuery();
         }
 
-        using (DbCommand OleDbUpdateHST_DADSU =
+        using (DbCommand aUpdateHST_DADSU =
           ConnexionSql.CreateDbCommand("UPDATE T_HST_DADSU SET NbEnfant = ?  WHERE NumSalarie= ? AND InfoEnCours = 1",
             aConnexionDB))
         {
-          ConnexionSql.NewParameter(OleDbUpdateHST_DADSU, "@NbEnfant", EnfantCharge);
-          ConnexionSql.NewParameter(OleDbUpdateHST_DADSU, "@NumSalarie", aNumSalarie);
-          OleDbUpdateHST_DADSU.ExecuteNonQuery();
+          ConnexionSql.NewParameter(aUpdateHST_DADSU, "@NbEnfant", EnfantCharge);
+          ConnexionSql.NewParameter(aUpdateHST_DADSU, "@NumSalarie", aNumSalarie);
+          aUpdateHST_DADSU.ExecuteNonQuery();
         }
       }
       catch

@@ -114,18 +114,18 @@ namespace ImportDSN
     {
       try
       {
-        using (DbDataReader aOleDataReader = aCommandRequete.ExecuteReader())
+        using (DbDataReader aDbDataReader = aCommandRequete.ExecuteReader())
         {
-          if (aOleDataReader.HasRows)
+          if (aDbDataReader.HasRows)
           {
-            while (aOleDataReader.Read())
+            while (aDbDataReader.Read())
             {
               // Expects Indice stored as a byte and TauxRisque as a single-precision float; a null
               // CodeRisque makes GetString throw.
-              Add(aOleDataReader.GetByte(aOleDataReader.GetOrdinal("Indice")),
-                aOleDataReader.GetString(aOleDataReader.GetOrdinal("CodeEtab")),
-                aOleDataReader.GetString(aOleDataReader.GetOrdinal("CodeRisque")),
-                aOleDataReader.GetFloat(aOleDataReader.GetOrdinal("TauxRisque")).ToString(),
+              Add(aDbDataReader.GetByte(aDbDataReader.GetOrdinal("Indice")),
+                aDbDataReader.GetString(aDbDataReader.GetOrdinal("CodeEtab")),
+                aDbDataReader.GetString(aDbDataReader.GetOrdinal("CodeRisque")),
+                aDbDataReader.GetFloat(aDbDataReader.GetOrdinal("TauxRisque")).ToString(),
                 false);
             }
           }

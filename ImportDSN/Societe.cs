@@ -99,9 +99,9 @@ namespace ImportDSN
             for (int i = 0; i < FEtablissement.FListFichePersonnel.Count(); i++)
             {
                 List<String> TmpList = FEtablissement.FListFichePersonnel.GetFichePersonnel(i).FListContratSociaux.FListContratSociaux.Where(MyElementContratSocial => MyElementContratSocial.IdTechnique == aContratSocial.IdTechnique).Select(MyElementContratSocial => MyElementContratSocial.CodePopulation).ToList();
-                if ((TmpList.Count() > 0) && (TmpList[0] != null) && (aContratSocial.FListCodePopulation.Where(MyElementContratSocial => MyElementContratSocial.CodePop == TmpList[0].ToString()).Select(MyElementContratSocial => MyElementContratSocial.CodePop).ToList().Count == 0))
+                if ((TmpList.Count() > 0) && (TmpList[0] != null) && (aContratSocial.FListCodePopulation.Where(MyElementContratSocial => MyElementContratSocial.CodePop == TmpList[0]).Select(MyElementContratSocial => MyElementContratSocial.CodePop).ToList().Count == 0))
                 {
-                    aContratSocial.FListCodePopulation.Add(new CodePopulation(TmpList[0].ToString()));
+                    aContratSocial.FListCodePopulation.Add(new CodePopulation(TmpList[0]));
                 }
 
                 TmpList.Clear();

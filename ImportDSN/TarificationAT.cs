@@ -117,16 +117,16 @@ namespace ImportDSN
         {
             try
             {
-                using (DbCommand aInsertDbCommand =
+                using (DbCommand aUpdateDbCommand =
                     ConnexionSql.CreateDbCommand("UPDATE T_TARIFICATIONAT SET TauxRisque=? WHERE CodeRisque = ? AND CodeEtab = ?",
                         aConnexionDB))
                 {
-                    ConnexionSql.NewParameter(aInsertDbCommand, "@FTauxRisque",
+                    ConnexionSql.NewParameter(aUpdateDbCommand, "@FTauxRisque",
                         FonctionGenerale.StrToDoubleMultiLanguage(FTauxRisque == null ? "0" : FTauxRisque));
-                    ConnexionSql.NewParameter(aInsertDbCommand, "@FCodeRisque", FCodeRisque);
+                    ConnexionSql.NewParameter(aUpdateDbCommand, "@FCodeRisque", FCodeRisque);
 
-                    ConnexionSql.NewParameter(aInsertDbCommand, "@FCodeEtab", FCodeEtab);
-                    aInsertDbCommand.ExecuteNonQuery();
+                    ConnexionSql.NewParameter(aUpdateDbCommand, "@FCodeEtab", FCodeEtab);
+                    aUpdateDbCommand.ExecuteNonQuery();
                 }
             }
             catch
@@ -144,17 +144,17 @@ namespace ImportDSN
             try
             {
                 FIndice = GetIndice(aConnexionDB, FCodeEtab);
-                using (DbCommand aInsertDbCommand =
+                using (DbCommand aUpdateDbCommand =
                     ConnexionSql.CreateDbCommand("UPDATE T_TARIFICATIONAT SET TauxRisque=CONVERT(float,?), CodeRisque = ? WHERE Indice = ? AND CodeEtab = ?",
                         aConnexionDB))
                 {
-                    ConnexionSql.NewParameter(aInsertDbCommand, "@FTauxRisque",
+                    ConnexionSql.NewParameter(aUpdateDbCommand, "@FTauxRisque",
                         FonctionGenerale.StrToDoubleMultiLanguage(FTauxRisque == null ? "0" : FTauxRisque));
-                    ConnexionSql.NewParameter(aInsertDbCommand, "@FCodeRisque", FCodeRisque);
+                    ConnexionSql.NewParameter(aUpdateDbCommand, "@FCodeRisque", FCodeRisque);
 
-                    ConnexionSql.NewParameter(aInsertDbCommand, "@FIndice", FIndice);
-                    ConnexionSql.NewParameter(aInsertDbCommand, "@FCodeEtab", FCodeEtab);
-                    aInsertDbCommand.ExecuteNonQuery();
+                    ConnexionSql.NewParameter(aUpdateDbCommand, "@FIndice", FIndice);
+                    ConnexionSql.NewParameter(aUpdateDbCommand, "@FCodeEtab", FCodeEtab);
+                    aUpdateDbCommand.ExecuteNonQuery();
                 }
             }
             catch
