@@ -1,4 +1,4 @@
-// STAND-IN for the HR platform (and its sign-in) that 004_SeeConnector calls, which is its maker's
+// STAND-IN for the HR platform (and its sign-in) that SeeConnector calls, which is its maker's
 // and can't be had here. An HTTP server on 127.0.0.1 that answers each call from what it holds:
 // the companies created through it (with their public keys), the employees and leave counters sent
 // to it, and, for what the platform's users make (payroll events, employee-file changes,
