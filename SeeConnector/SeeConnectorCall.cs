@@ -116,13 +116,13 @@ namespace SeeConnector
             {
                 SessionManager.LoadSession(tokenSession);
 
-                using (Evenements.RecuperationEvenement tdcapicall = new Evenements.RecuperationEvenement(afiltre))
+                using (Evenements.RecuperationEvenement recuperationevenement = new Evenements.RecuperationEvenement(afiltre))
                 {
                     // The order matters: PreviewEvenement sets the URL and response types that
                     // SendRequest then uses.
-                    tdcapicall.PreviewEvenement();
-                    tdcapicall.SendRequest();
-                    aValue = tdcapicall.Result();
+                    recuperationevenement.PreviewEvenement();
+                    recuperationevenement.SendRequest();
+                    aValue = recuperationevenement.Result();
                 }
 
             }
@@ -146,13 +146,13 @@ namespace SeeConnector
             {
                 SessionManager.LoadSession(tokenSession);
 
-                using (Evenements.RecuperationEvenement tdcapicall = new Evenements.RecuperationEvenement(afiltre))
+                using (Evenements.RecuperationEvenement recuperationevenement = new Evenements.RecuperationEvenement(afiltre))
                 {
                     // Sets the closing-export URL before SendRequest. Without this call, Method
                     // and the response types stay unset.
-                    tdcapicall.MarqueEtRecuperationFichier();
-                    tdcapicall.SendRequest();
-                    aValue = tdcapicall.Result();
+                    recuperationevenement.MarqueEtRecuperationFichier();
+                    recuperationevenement.SendRequest();
+                    aValue = recuperationevenement.Result();
                 }
             }
             catch (Exception ex)
@@ -174,13 +174,13 @@ namespace SeeConnector
             {
                 SessionManager.LoadSession(tokenSession);
 
-                using (DossiersSalaries.RecuperationDossierSalarie tdcapicall = new DossiersSalaries.RecuperationDossierSalarie(afiltre))
+                using (DossiersSalaries.RecuperationDossierSalarie recuperationdossier = new DossiersSalaries.RecuperationDossierSalarie(afiltre))
                 {
                     // Prepares the preview request. It has to come before SendRequest, as for the
                     // event calls.
-                    tdcapicall.PreviewDossierSalarie();
-                    tdcapicall.SendRequest();
-                    aValue = tdcapicall.Result();
+                    recuperationdossier.PreviewDossierSalarie();
+                    recuperationdossier.SendRequest();
+                    aValue = recuperationdossier.Result();
                 }
 
             }
@@ -204,12 +204,12 @@ namespace SeeConnector
             {
                 SessionManager.LoadSession(tokenSession);
 
-                using (DossiersSalaries.RecuperationDossierSalarie tdcapicall = new DossiersSalaries.RecuperationDossierSalarie(afiltre))
+                using (DossiersSalaries.RecuperationDossierSalarie recuperationdossier = new DossiersSalaries.RecuperationDossierSalarie(afiltre))
                 {
                     // Prepares the file-retrieval request before it is sent.
-                    tdcapicall.RecuperationFichierDossierSalarie();
-                    tdcapicall.SendRequest();
-                    aValue = tdcapicall.Result();
+                    recuperationdossier.RecuperationFichierDossierSalarie();
+                    recuperationdossier.SendRequest();
+                    aValue = recuperationdossier.Result();
                 }
 
             }
@@ -259,12 +259,12 @@ namespace SeeConnector
             {
                 SessionManager.LoadSession(tokenSession);
 
-                using (DroitSee.RecuperationDroitSee tdcapicall = new DroitSee.RecuperationDroitSee(afiltre))
+                using (DroitSee.RecuperationDroitSee recuperationdroit = new DroitSee.RecuperationDroitSee(afiltre))
                 {
                     // Configures the rights request before it is sent.
-                    tdcapicall.RecupereDroitSee();
-                    tdcapicall.SendRequest();
-                    aValue = tdcapicall.Result();
+                    recuperationdroit.RecupereDroitSee();
+                    recuperationdroit.SendRequest();
+                    aValue = recuperationdroit.Result();
                 }
 
             }
