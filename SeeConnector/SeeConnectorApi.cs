@@ -230,7 +230,7 @@ namespace SeeConnector
 
 
             MultipartFormDataContent form = new MultipartFormDataContent();
-            form.Add(new StringContent(bodyString.ToString()), "jsonData", "text/plain");
+            form.Add(new StringContent(bodyString), "jsonData", "text/plain");
 
             this.Request.Content = form;
 
@@ -682,10 +682,10 @@ namespace SeeConnector
         public long GetTimeStamp(string aValue)
         {
             long RetourTicks;
-            DateTime plop = new DateTime(1970, 1, 1, 0, 0, 0);
+            DateTime epoch = new DateTime(1970, 1, 1, 0, 0, 0);
 
             // On cherche la diffrence
-            RetourTicks = (long)(System.Convert.ToDateTime(aValue) - plop).TotalMilliseconds;
+            RetourTicks = (long)(System.Convert.ToDateTime(aValue) - epoch).TotalMilliseconds;
 
             return RetourTicks;
         }
@@ -757,7 +757,7 @@ namespace SeeConnector
                 }
                 else
                 {
-                    seeError = seeErrors.GetErrorByCode($"{"Generic"}:{9999}");
+                    seeError = seeErrors.GetErrorByCode("Generic:9999");
                     return string.Format(seeError.value, errorCode);
                 }
 
@@ -1088,8 +1088,8 @@ namespace SeeConnector
                 this.AddHeader("X-Auth-User", companyConfig.CompteSEE);
 
                 string XAuthKey = "";
-                bool doIt = false;
-                int nbDebug = 0;
+                bool retry = false;
+                int nbAttempts = 0;
                 // Up to 11 attempts in total. Each attempt rebuilds the message with a fresh
                 // timestamp, so a failing input changes between tries. The eleventh failure is
                 // rethrown.
@@ -1098,22 +1098,22 @@ namespace SeeConnector
                     try
                     {
                         XAuthKey = this.GetXAuthKey();
-                        doIt = false;
+                        retry = false;
                     }
                     catch (Exception e)
                     {
-                        nbDebug++;
-                        if (nbDebug > 10)
+                        nbAttempts++;
+                        if (nbAttempts > 10)
                         {
                             throw e;
                         }
                         else
                         {
-                            doIt = true;
+                            retry = true;
                         }
                     }
                 }
-                while (doIt);
+                while (retry);
 
                 this.AddHeader("X-Auth-Key", XAuthKey);
             }
