@@ -37,14 +37,13 @@ namespace SeeConnector
         {
             try
             {
-                AsymmetricKeyParameter keyPair = PublicKeyFactory.CreateKey(Convert.FromBase64String(aKey));
+                AsymmetricKeyParameter publicKey = PublicKeyFactory.CreateKey(Convert.FromBase64String(aKey));
                 var engine = new RsaEngine();
-                engine.Init(true, keyPair);
+                engine.Init(true, publicKey);
 
-                byte[] bytesName = aData;
                 List<byte> encode = new List<byte>();
 
-                encode.AddRange(engine.ProcessBlock(bytesName, 0, bytesName.Length));
+                encode.AddRange(engine.ProcessBlock(aData, 0, aData.Length));
 
                 return encode.ToArray();
             }
@@ -57,7 +56,7 @@ namespace SeeConnector
         // Crypte l'algorithme en rsa avec la clé privée 
         public byte[] EncryptWithPrivateKey(string aData, AsymmetricCipherKeyPair akeyPair)
         {
-            byte[] bytesName = System.Text.Encoding.Default.GetBytes(aData);
+            byte[] bytesData = System.Text.Encoding.Default.GetBytes(aData);
 
             //Create a global Cipher
             var engine = new Org.BouncyCastle.Crypto.Engines.RsaEngine();
@@ -74,10 +73,10 @@ namespace SeeConnector
             // Input is split into input-size chunks, and each encrypted chunk is appended.
             // Example: 300 bytes with a 255-byte input block gives chunks of 255 and 45, and the
             // output is two full output blocks.
-            while (curPos < bytesName.Length)
+            while (curPos < bytesData.Length)
             {
-                int currentLength = Math.Min(inputBlockSize, bytesName.Length - i * inputBlockSize);
-                encode.AddRange(engine.ProcessBlock(bytesName, curPos, currentLength));
+                int currentLength = Math.Min(inputBlockSize, bytesData.Length - i * inputBlockSize);
+                encode.AddRange(engine.ProcessBlock(bytesData, curPos, currentLength));
                 i++;
                 curPos += inputBlockSize;
             }

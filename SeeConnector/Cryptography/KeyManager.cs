@@ -21,18 +21,14 @@ namespace SeeConnector.Cryptography
         {
             var subjectPublicKeyInfo = SubjectPublicKeyInfoFactory.CreateSubjectPublicKeyInfo(userKey.Public);
 
-            var encoded = subjectPublicKeyInfo.ToAsn1Object().GetDerEncoded();
-
-            return encoded;
+            return subjectPublicKeyInfo.ToAsn1Object().GetDerEncoded();
         }
 
         private static byte[] EncodeUserKeyPairPrivate(AsymmetricCipherKeyPair userKey)
         {
             var privateKeyInfo = PrivateKeyInfoFactory.CreatePrivateKeyInfo(userKey.Private);
 
-            var encoded = privateKeyInfo.ToAsn1Object().GetDerEncoded();
-
-            return encoded;
+            return privateKeyInfo.ToAsn1Object().GetDerEncoded();
         }
 
         /// <summary>
