@@ -32,8 +32,8 @@ namespace SeeConnector.Compteur
             ResultSynchroCompteur result = new ResultSynchroCompteur();
             try
             {
-                InputDataSend inpuSend = apiresult.DataSend;
-                result.IdSalariePaie = ((InputSynchroCompteur)inpuSend.InputData).IdSalariePaie;
+                InputDataSend inputSend = apiresult.DataSend;
+                result.IdSalariePaie = ((InputSynchroCompteur)inputSend.InputData).IdSalariePaie;
                 // Without a response, CodeRetour is -1. Otherwise it holds the API code.
                 if (apiresult.Result != null)
                 {

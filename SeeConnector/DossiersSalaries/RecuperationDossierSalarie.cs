@@ -46,11 +46,11 @@ namespace SeeConnector.DossiersSalaries
             // then holds an empty id.
             string aidPrh = "";
             //on va chercher le IDPRH en fonction de la raison sociale
-            XElement filtrixml = new XElement("FiltreDossierSalarie", new XElement("RaisonSociale", ((InputDossierSalarie)inputData).RaisonSociale));
+            XElement filtreXml = new XElement("FiltreDossierSalarie", new XElement("RaisonSociale", ((InputDossierSalarie)inputData).RaisonSociale));
 
             // The nested call is disposed once its result is read, so the filter lookup never
             // outlives this method.
-            using (RecuperationFiltreDossierSalarie MyFiltre = new RecuperationFiltreDossierSalarie(filtrixml.ToString()))
+            using (RecuperationFiltreDossierSalarie MyFiltre = new RecuperationFiltreDossierSalarie(filtreXml.ToString()))
             {
 
                 //Lecture du filtre
@@ -63,10 +63,10 @@ namespace SeeConnector.DossiersSalaries
                 string aresult = MyFiltre.Result();
 
                 //on recupere le resultatdu filtre
-                ResultFiltreDossierSalarie filtreCi = TransformInputStringToObject<ResultFiltreDossierSalarie>(aresult);
+                ResultFiltreDossierSalarie resultFiltre = TransformInputStringToObject<ResultFiltreDossierSalarie>(aresult);
 
                 //on recupere l'IDPRH
-                aidPrh = filtreCi.IdPrh;
+                aidPrh = resultFiltre.IdPrh;
 
             }
             return aidPrh;
@@ -173,8 +173,6 @@ namespace SeeConnector.DossiersSalaries
         /// </summary>
         public void PreviewDossierSalarie()
         {
-            TraitementDivers MyTrDivers = new TraitementDivers();
-
             Preview = true;
 
             string filtreJson = GenereFiltre((InputDossierSalarie)inputData, MyAuthentification.companyConfig.IdSocieteSEE);
@@ -193,8 +191,6 @@ namespace SeeConnector.DossiersSalaries
         /// </summary>
         public void RecuperationFichierDossierSalarie()
         {
-            TraitementDivers MyTrDivers = new TraitementDivers();
-
             Preview = false;
 
             string filtreJson = GenereFiltre((InputDossierSalarie)inputData, MyAuthentification.companyConfig.IdSocieteSEE);

@@ -112,8 +112,6 @@ namespace SeeConnector.DroitSee
    
         public void RecupereDroitSee()
         {
-            TraitementDivers MyTrDivers = new TraitementDivers();
-
             string filtreJson = GenereFiltre(MyAuthentification.companyConfig.IdSocieteSEE);
             Method = GetUrl() + filtreJson;
            

@@ -38,12 +38,12 @@ namespace SeeConnector.Evenements
         public string GetIdPrh(string aidSocieteSEE)
         {
             string idprh = "";
-            XElement fs = new XElement("FiltreSociete", new XElement("RaisonSociale", ((InputEvenement)inputData).RaisonSociale));
-            using (FiltreSociete.RecuperationFiltreSociete rdfs = new FiltreSociete.RecuperationFiltreSociete(fs.ToString()))
+            XElement filtreXml = new XElement("FiltreSociete", new XElement("RaisonSociale", ((InputEvenement)inputData).RaisonSociale));
+            using (FiltreSociete.RecuperationFiltreSociete MyFiltre = new FiltreSociete.RecuperationFiltreSociete(filtreXml.ToString()))
             {
-                rdfs.RecupereFiltreSociete();
-                rdfs.SendRequest();
-                string reponse = rdfs.Result();
+                MyFiltre.RecupereFiltreSociete();
+                MyFiltre.SendRequest();
+                string reponse = MyFiltre.Result();
                 var result = this.TransformInputStringToObject<FiltreSociete.ResultFiltreSociete>(reponse);
                 idprh= result.IdPrh;
             } 
@@ -79,11 +79,11 @@ namespace SeeConnector.Evenements
         private object GetFileResult(object response)
         {
             ResponseMarquageEvenement myResponse = (ResponseMarquageEvenement)response;
-            ResultMarquageEvenement marquageEvenement1 = new ResultMarquageEvenement();
-            marquageEvenement1.CodeRetour = myResponse.Code;
+            ResultMarquageEvenement resultMarquage = new ResultMarquageEvenement();
+            resultMarquage.CodeRetour = myResponse.Code;
             // The first message element holds the path of the export file; an error answer has none.
-            marquageEvenement1.CheminFichier = myResponse.message?.FirstOrDefault();
-            return marquageEvenement1;
+            resultMarquage.CheminFichier = myResponse.message?.FirstOrDefault();
+            return resultMarquage;
         }
 
         private object GetPreviewResult(object response)
@@ -117,11 +117,11 @@ namespace SeeConnector.Evenements
                 // sending.
                 if (ResultType == typeof(ResultatsDisplayEvenement))
                 {
-                    return GetPreviewResult(OneResponse); ;
+                    return GetPreviewResult(OneResponse);
                 }
                 else if (ResultType == typeof(ResultMarquageEvenement))
                 {
-                    return GetFileResult(OneResponse); ;
+                    return GetFileResult(OneResponse);
                 }
                 else
                 {
@@ -149,7 +149,6 @@ namespace SeeConnector.Evenements
 
         public void PreviewEvenement()
         {
-            TraitementDivers tdiv = new TraitementDivers();
             marquageEvenement = false;
             string strFilter = GenereFiltre((InputEvenement)inputData, MyAuthentification.companyConfig.IdSocieteSEE);
             // The filter is appended to the route, so the full URL is route?filters={json}.
@@ -161,7 +160,6 @@ namespace SeeConnector.Evenements
 
         public void MarqueEtRecuperationFichier()
         {
-            TraitementDivers tdiv = new TraitementDivers();
             marquageEvenement = true;
             string strFilter = GenereFiltre((InputEvenement)inputData, MyAuthentification.companyConfig.IdSocieteSEE);
             Method = GetUrl() + "?filters=" + strFilter;

@@ -75,18 +75,18 @@ namespace SeeConnector.FiltreDossierSalarie
         private object GetFiltreDossierSalarie(object response)
         {
             ResultFiltreDossierSalarie Result = new ResultFiltreDossierSalarie();
-            ResponseFiltreDossierSalarie Response = (ResponseFiltreDossierSalarie)response;
+            ResponseFiltreDossierSalarie myResponse = (ResponseFiltreDossierSalarie)response;
            
-            for (int k=0; k < Response.message[0].Length; k++)
+            for (int k=0; k < myResponse.message[0].Length; k++)
             {
-                if(Response.message[0][k].filterLabel == "PRH")
+                if(myResponse.message[0][k].filterLabel == "PRH")
                 {
-                    for (int l = 0; l < Response.message[0][k].filterItems.Length; l++)
+                    for (int l = 0; l < myResponse.message[0][k].filterItems.Length; l++)
                     {
-                        if (Response.message[0][k].filterItems[l].detail == ((InputFiltreDossierSalarie)inputData).RaisonSociale)
+                        if (myResponse.message[0][k].filterItems[l].detail == ((InputFiltreDossierSalarie)inputData).RaisonSociale)
                         {
-                            Result.CodeRetour = Response.Code;
-                            Result.IdPrh = Response.message[0][k].filterItems[l].id;
+                            Result.CodeRetour = myResponse.Code;
+                            Result.IdPrh = myResponse.message[0][k].filterItems[l].id;
                             return Result;
                         }
                     }
@@ -142,7 +142,6 @@ namespace SeeConnector.FiltreDossierSalarie
         /// </summary>
         public void RecupereFiltreDossierSalarie()
         {
-            TraitementDivers tsTermine = new TraitementDivers();
             string filtreSalarie = GenereFiltre(MyAuthentification.companyConfig.IdSocieteSEE);
             // Filter JSON is appended without URL encoding.
             Method = this.GetUrl() + "?filters=" + filtreSalarie;

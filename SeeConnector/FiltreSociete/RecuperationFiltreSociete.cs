@@ -111,8 +111,6 @@ namespace SeeConnector.FiltreSociete
    
         public void RecupereFiltreSociete()
         {
-            TraitementDivers MyTrDivers = new TraitementDivers();
-
             string filtreJson = GenereFiltre(MyAuthentification.companyConfig.IdSocieteSEE);
             Method = GetUrl() +  "?filters=" +filtreJson;
            

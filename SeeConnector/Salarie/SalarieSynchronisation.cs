@@ -17,8 +17,8 @@ namespace SeeConnector.Salarie
             ResultSynchroSalarie result = new ResultSynchroSalarie();
             try
             {
-                InputDataSend inpuSend = apiresult.DataSend;
-                result.IdSalariePaie = ((InputSynchroSalarie)inpuSend.InputData).IdSalariePaie;
+                InputDataSend inputSend = apiresult.DataSend;
+                result.IdSalariePaie = ((InputSynchroSalarie)inputSend.InputData).IdSalariePaie;
                 if (apiresult.Result == null)
                 {
                     result.CodeRetour = -1;
@@ -35,7 +35,7 @@ namespace SeeConnector.Salarie
         protected override object ProcessObjectResult(object objectResult, object OneResponse)
         {
             var result = (DataSendResult)objectResult;
-            var mydelete = (ResultSynchroSalarie)OneResponse;
+            var myResult = (ResultSynchroSalarie)OneResponse;
            
             var myResultat = (ResponseSynchroSalarie)result.Result;
             
@@ -46,15 +46,15 @@ namespace SeeConnector.Salarie
 
                 if (((Dictionary<string, object>)myResultat.message[1]).TryGetValue("idUser", out valsalariid))
                 {
-                    mydelete.IdSEE = Convert.ToString(valsalariid);
+                    myResult.IdSEE = Convert.ToString(valsalariid);
                 }
             }
             else
             {
                 // Non-success codes are turned into a readable message specific to this call type.
-                mydelete.Message = ErrorTranslator.GetErrorMessage(GetType(), myResultat.Code);
+                myResult.Message = ErrorTranslator.GetErrorMessage(GetType(), myResultat.Code);
             }
-            return mydelete;
+            return myResult;
         }
 
         protected override object GetBody()
