@@ -45,7 +45,7 @@ namespace Tests
         /// Fills the creation dialog as a person would and clicks Valider, or Annuler when aFirstName
         /// is null; aMergeInto chooses merging into that existing company.
         /// </summary>
-        public static void Fill(Form aDialog, string aFirstName, bool aMerge, string aMergeInto)
+        internal static void Fill(Form aDialog, string aFirstName, bool aMerge, string aMergeInto)
         {
             Control Find(string aName) => aDialog.Controls.Find(aName, true).Single();
             if (aFirstName == null)
