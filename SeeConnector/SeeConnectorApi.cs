@@ -603,10 +603,7 @@ namespace SeeConnector
         private LogFactory()
         {
             log = log4net.LogManager.GetLogger(typeof(SeeConnectorCall));
-            if (!string.IsNullOrEmpty("./SeeConnector.config"))
-            {
-                log4net.Config.XmlConfigurator.Configure(new System.IO.FileInfo("./SeeConnector.config"));
-            }
+            log4net.Config.XmlConfigurator.Configure(new System.IO.FileInfo("./SeeConnector.config"));
 
             log4net.Repository.Hierarchy.Hierarchy hierarchy = (log4net.Repository.Hierarchy.Hierarchy)log4net.LogManager.GetRepository();
             hierarchy.Root.RemoveAllAppenders();
@@ -749,8 +746,8 @@ namespace SeeConnector
             using (StreamReader reader = new StreamReader(Client.OpenRead(Environment.GetEnvironmentVariable("SEECONNECTOR_ERRORS_URL") ?? "https://files.fabrikam.example/seeconnector/SEEErrors.xml")))
             {
                 SEEErrors seeErrors = TraitementDivers.DeserializeXML<SEEErrors>(reader);
-                SEEError<string, string> seeError = seeErrors.GetErrorByCode($"{objectType.ToString()}:{errorCode}");
-                LogFactory.Info($"{objectType.ToString()}:{errorCode}");
+                SEEError<string, string> seeError = seeErrors.GetErrorByCode($"{objectType}:{errorCode}");
+                LogFactory.Info($"{objectType}:{errorCode}");
                 if (seeError != null)
                 {
                     return seeError.value;

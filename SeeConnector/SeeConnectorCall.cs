@@ -235,12 +235,9 @@ namespace SeeConnector
         {
             try
             {
-                {
-                    LogFactory.Debug("DownloadFile => Call DownloadMyFile()", null);
-                    TraitementDivers MyTraitementDivers = new TraitementDivers();
-                    MyTraitementDivers.DownloadMyFile(aFileUrl, aFileName, aProd);
-                }
-
+                LogFactory.Debug("DownloadFile => Call DownloadMyFile()", null);
+                TraitementDivers MyTraitementDivers = new TraitementDivers();
+                MyTraitementDivers.DownloadMyFile(aFileUrl, aFileName, aProd);
             }
             catch (Exception ex)
             {
