@@ -33,7 +33,7 @@ namespace Example
                     Console.WriteLine(MyToken);
                     return 0;
                 case "see":
-                    // Every job but the token and the download: (session token, input XML, out result).
+                    // Every SeeConnectorCall method but the token and the download: (session token, input XML, out result).
                     if (args.Length < 4) break;
                     object[] MyArguments = { args[2], System.IO.File.ReadAllText(args[3]), null };
                     typeof(SeeConnector.SeeConnectorCall).GetMethod(args[1]).Invoke(null, MyArguments);
@@ -48,7 +48,7 @@ namespace Example
             Console.Error.WriteLine("usage: example update-check <feed> <product> <version> <locale> [yyyy-MM-dd]");
             Console.Error.WriteLine("       example import-dsn <connection string> <DSN file> <SIREN> <messages file>");
             Console.Error.WriteLine("       example see-token <company GUID> <account from CreationCompany> <unique code>");
-            Console.Error.WriteLine("       example see <SeeConnectorCall job> <session token> <input XML file>");
+            Console.Error.WriteLine("       example see <SeeConnectorCall method> <session token> <input XML file>");
             Console.Error.WriteLine("       example see-download <file address> <file name>");
             return 2;
         }

@@ -14,7 +14,7 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Creates the company every job of the class logs on with, against the platform's stand-in
+    /// Creates the company every test of the class logs on with, against the platform's stand-in
     /// that test.sh starts (SEECONNECTOR_URL_PREPROD), under Xvfb.
     /// </summary>
     public class SeeCompanyFixture
@@ -72,9 +72,12 @@ namespace Tests
             Task MyPerson = Task.Run(async () =>
             {
                 Form MyDialog = null;
-                while ((MyDialog = Application.OpenForms.OfType<FormCompanyCreation>().FirstOrDefault(f => f.Visible)) == null)
+                while (MyDialog == null)
                 {
                     await Task.Delay(100);
+                    // OpenForms changes on the dialog's thread while this one reads it: read again.
+                    try { MyDialog = Application.OpenForms.OfType<FormCompanyCreation>().FirstOrDefault(f => f.Visible); }
+                    catch (InvalidOperationException) { }
                 }
                 MyDialog.Invoke(new Action(() => aFill(MyDialog)));
             });
@@ -85,10 +88,10 @@ namespace Tests
             return MyResult;
         }
 
-        private static string Call(string aJob, string aToken, string aInput)
+        private static string Call(string aMethod, string aToken, string aInput)
         {
             object[] MyArguments = { aToken, aInput, null };
-            typeof(SeeConnectorCall).GetMethod(aJob).Invoke(null, MyArguments);
+            typeof(SeeConnectorCall).GetMethod(aMethod).Invoke(null, MyArguments);
             return (string)MyArguments[2];
         }
 
