@@ -396,6 +396,8 @@ namespace SeeConnector
         /// </summary>
         protected virtual void SendOneRequest(object dataToSend)
         {
+            // A failed send leaves no response, so an item is not given the previous one's.
+            this.Response = null;
             string result = "";
             this.SetURL_Type_Request(
                 this.TypeRequest,
@@ -440,8 +442,6 @@ namespace SeeConnector
                 {
                     i++;
                     this.UpdateProgressBar(i, (DataSendBody as IList).Count);
-                    // A failed send leaves no response, so the item is not given the previous one's.
-                    this.Response = null;
                     try
                     {
                         // A failed send is only logged, so one bad item does not stop the batch.
@@ -451,7 +451,7 @@ namespace SeeConnector
                     {
                         LogFactory.Debug($"ApiCall => SendRequest : {this.GetType()} ", e);
                     }
-                    // Response is what SendOneRequest stored for this item, or null.
+                    // Response is this item's answer, null after a failed send, or the stored logon error.
                     ListResponse.Add(new DataSendResult(dataSend, this.Response));
                 }
             }

@@ -169,6 +169,8 @@ namespace Tests
             XElement MyResult = XDocument.Parse(Call("OptionSee", MyToken, "<DroitSee/>")).Root;
             Assert.Equal("4030 403", MyResult.Element("CodeRetour").Value + " " + MyResult.Element("Status").Value);
             Assert.Equal("Lecture des options refusée : identification impossible", MyResult.Element("Message").Value);
+            XElement[] MyEmployees = XDocument.Parse(Call("SynchronisationListSalarie", MyToken, Data("salaries.xml"))).Root.Elements("Resultat").ToArray();
+            Assert.Equal(new[] { "101 4030", "102 4030", "103 4030" }, MyEmployees.Select(r => r.Element("IdSalariePaie").Value + " " + r.Element("CodeRetour").Value));
             Assert.Equal("", Call("OptionSee", "pas un jeton", "<DroitSee/>"));
         }
 
